@@ -1,0 +1,40 @@
+using System.IO;
+
+using Newtonsoft.Json;
+using RestSharp.Extensions.MonoHttp;
+
+namespace Calnonia
+{
+	namespace DL
+	{
+		/// <summary>
+		/// Reads and writes JSON files with Newtonsoft.Json.
+		/// </summary>
+		public static class JSONSource 
+		{
+			private static object locker = new object ();
+
+			public static string ToJSON (object source)
+			{
+				string result = JsonConvert.SerializeObject(source);
+				return result;
+			}
+
+			public static T GetTable<T> (string sourceFile)
+			{
+				if (File.Exists (sourceFile)) {
+					// The lock makes file reads one at a time across threads. A missing file gives
+					// default(T), which is null for reference types.
+					lock (locker)
+					{
+						string temp = File.ReadAllText (sourceFile);
+						return JsonConvert.DeserializeObject<T> (temp);
+					}
+				} else {
+					return default(T);
+				}
+			}
+
+		}
+	}
+}
