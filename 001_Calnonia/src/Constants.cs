@@ -21,7 +21,7 @@ namespace Calnonia
         public static DateTime EndDateMax = new DateTime(2012, 3, 1, 23, 59, 59);
 
         // Addresses for server resources
-        public static readonly string APIBaseUrl = "https://api.mapmaker.example";
+        public static readonly string APIBaseUrl = System.Environment.GetEnvironmentVariable("CALNONIA_API_URL") ?? "https://api.mapmaker.example";
         /// <summary>
         /// Each {0}/{1} is a String.Format slot, appended to APIBaseUrl; passing fewer arguments
         /// than slots throws at format time.
@@ -203,6 +203,12 @@ namespace Calnonia
         //Beacon Settings
         public static readonly bool enableDirectionAudio = true;
         public static readonly int BEACON_NOTIFICATION_ID = 123321;
+
+        // Social networks as the share analytics number them
+        public enum AnalyticsSocial { fb = 1, tw = 2 }
+
+        // How many times a chapter popup shows
+        public static readonly int ChapterPopUpNumber = 2;
 
     }
 }

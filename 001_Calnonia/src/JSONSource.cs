@@ -1,7 +1,6 @@
 using System.IO;
 
 using Newtonsoft.Json;
-using RestSharp.Extensions.MonoHttp;
 
 namespace Calnonia
 {

@@ -1,5 +1,6 @@
 using System;
 using RestSharp;
+using RestSharp.Authenticators;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
@@ -318,13 +319,13 @@ namespace Calnonia.API
 						{
 							if (r.id == local.id)
 							{
-								// Published is copied just before the comparison, so the two
-								// values are always equal and the refresh call below never runs.
-								r.published = local.published;
+								// A changed published stamp refreshes the image; the local stamp is
+								// then kept, so NewVersionAvailable still sees the new version.
 								if (r.published != local.published)
 								{
 									r.ImagePath(true,true);
 								}
+								r.published = local.published;
 							}
 						}
 					}

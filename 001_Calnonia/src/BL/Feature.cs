@@ -8,12 +8,12 @@ using RestSharp.Deserializers;
 using System.Json;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.IO;
-using NetTopologySuite.IO.GeoJSON;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
 using Calnonia.BL.Contracts;
 using Calnonia.DL.SQLite;
 using Calnonia.DAL;
+using Calnonia.Core.Droid;
 
 namespace Calnonia.BL
 {

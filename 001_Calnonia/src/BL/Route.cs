@@ -13,6 +13,8 @@ using Calnonia.BL.Contracts;
 using Calnonia.API;
 using Calnonia.DAL;
 using Calnonia.DL.SQLite;
+using Calnonia.Core;
+using Calnonia.Core.Droid;
 
 namespace Calnonia.BL
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Android.Widget;
-using Android.Database;
 using Android.Content;
-using ISO4217;
 
 
 using Calnonia.BL.Managers;

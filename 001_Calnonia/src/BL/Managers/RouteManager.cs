@@ -35,7 +35,7 @@ namespace Calnonia.BL.Managers
             return DataManager.GetRoutes(trail_category, language_code).OrderBy(route => route.GetDistanceMetres(lng, lat));
         }
 
-        public static DL.Route GetRouteData(string route_id)
+        public static Route GetRouteData(string route_id)
         {
             // The route JSON path is
             // GeoPath/routes/{route_id}/{ResourceFolder}/{JsonFolder}/{JSONRoute}.
