@@ -13,6 +13,13 @@ namespace Calnonia.Tests
 	{
 		static readonly string root = Path.Combine(Path.GetTempPath(), "calnonia-tests-" + System.Environment.ProcessId);
 
+		// Constants reads CALNONIA_API_URL once, so the server starts before any test runs.
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void StartServer()
+		{
+			_ = PublisherServer.Url;
+		}
+
 		static TestSetup()
 		{
 			AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch { } };
