@@ -6,7 +6,6 @@ using Android.Util;
 using Java.Lang;
 using Android.Widget;
 using Android.App;
-using Android.Provider;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Globalization;
@@ -18,7 +17,7 @@ using Android.Locations;
 using Calnonia.BL;
 using Android.Preferences;
 using Android.Content.Res;
-using Estimote=Com.Estimote.Sdk;
+using Calnonia.Core;
 
 namespace Calnonia.Droid
 {
@@ -332,7 +331,7 @@ namespace Calnonia.Droid
         /// </summary>
         public static void UpdateTrailList()
         {
-            var _svc = new API.Calnonia();
+            var _svc = new Calnonia.API.Calnonia();
 
             try
             {

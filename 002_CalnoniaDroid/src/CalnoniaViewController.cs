@@ -6,10 +6,8 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
-using Android.Database;
 using Android.OS;
 using Android.Runtime;
-using Android.Telephony;
 using Android.Views;
 using Android.Widget;
 using Android.Media;
@@ -28,7 +26,6 @@ using Calnonia.Droid.Controls;
 using Calnonia.Droid.UI.Screens;
 using Android.Locations;
 
-using Android.Support.V4.View;
 
 namespace Calnonia.Droid
 {
@@ -214,7 +211,7 @@ namespace Calnonia.Droid
 					OverridePendingTransition(0, Resource.Animation.animation);
 		            break;
 				case 5:
-					activity.SetClass(this, typeof(Calnonia.Droid.UI.Screens.reportObstacle));
+					activity.SetClass(this, typeof(Calnonia.Droid.UI.Screens.ReportScreen));
 					StartActivity (activity);
 					OverridePendingTransition(0, Resource.Animation.animation);
 		            break;

@@ -4,17 +4,13 @@ using Android.Content.Res;
 using Android.Locations;
 using Android.Media;
 using Android.Net;
-using Android.Net.Wifi;
-using Android.Net.Wifi.P2p;
 using Android.OS;
 using Android.Runtime;
-using Android.Telephony;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using Java.Interop;
 using Java.Lang;
-using Java.Nio.Channels;
 using Calnonia.BL.Managers;
 using System;
 using Calnonia.Core;
@@ -40,8 +36,8 @@ namespace Calnonia.Droid
             miles = Android.App.Application.Context.Resources.GetString(Resource.String.JSMiles);
             // Reads the same resource as goButtonName.
             slideToStart = Android.App.Application.Context.Resources.GetString(Resource.String.RouteSlideToStartMessage);
-            inward = Android.App.Application.Context.Resources.GetString(Resource.String.TrailTypeOutward);
-            outward = Android.App.Application.Context.Resources.GetString(Resource.String.TrailTypeInward);
+            inward = Android.App.Application.Context.Resources.GetString(Resource.String.TrailTypeInward);
+            outward = Android.App.Application.Context.Resources.GetString(Resource.String.TrailTypeOutward);
             download = Android.App.Application.Context.Resources.GetString(Resource.String.TrailDownload);
             rating = Android.App.Application.Context.Resources.GetString(Resource.String.TrailRating);
             minutes = Android.App.Application.Context.Resources.GetString(Resource.String.JSMins);

@@ -6,6 +6,7 @@ using Android.Widget;
 using Calnonia.Droid.UI.Controls;
 using Calnonia.Droid.UI.Screens;
 using Android.Content;
+using Calnonia.BL;
 
 namespace Calnonia.Droid
 {
@@ -109,7 +110,7 @@ namespace Calnonia.Droid
 					   StartActivity(detailIntent);
 					   this.Activity.OverridePendingTransition(0, Resource.Animation.slideout_left);
 					   break;
-				   case "Promo":
+				   case "Promotion":
 					   detailIntent.PutExtra("id", this.FeatureId.ToString());
 					   detailIntent.PutExtra("type", "mappromo");
 					   detailIntent.AddFlags (ActivityFlags.ClearTop);

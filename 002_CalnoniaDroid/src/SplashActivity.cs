@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Diagnostics;
 
 using Android.App;
 using Android.Content;
@@ -12,7 +11,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.App;
-using Android.Text;
 using Android.Views;
 using Android.Widget;
 

@@ -5,9 +5,9 @@ using Android.Graphics;
 using Android.Widget;
 using Android.Views;
 using Calnonia.BL;
-using Android.Provider;
 using System;
 using Xamarin;
+using Calnonia.Droid.UI.Screens;
 
 namespace Calnonia.Droid.Adapters
 {

@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Locations;
 using Android.Net;
 using Android.OS;
-using Android.Provider;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Calnonia.Core;
@@ -74,7 +73,7 @@ namespace Calnonia.Droid.Services
             LocationManager.NearbyAudio -= NearbyAudio;
             // Waypoints and chapters come from App.SelectedRoute, which must be set before the
             // service starts.
-            LocationManager.Waypoints = WaypointManager.GetWaypointsFromJSON(Path.Combine(App.SelectedRoute.JsonPath, Calnonia.Core.Constants.JSONWaypoints));            
+            LocationManager.Waypoints = WaypointManager.GetWaypointsFromJSON(Path.Combine(App.SelectedRoute.JsonPath, Constants.JSONWaypoints));            
             LocationManager.Chapters = ChapterManager.GetChapters(App.SelectedRoute.id).ToList();
             LocationManager.NearbyAudio += NearbyAudio;
             LocationManager.WatchWaypointsAudio = true;

@@ -96,9 +96,7 @@ namespace Android.Content
 		{
 			if (name == ConnectivityService)
 				return new Android.Net.ConnectivityManager();
-			if (name == ConnectivityService)
-				return new Android.Net.ConnectivityManager();
-			return null;
+			return Android.Host.Os.SystemService(name);
 		}
 	}
 }
@@ -109,15 +107,4 @@ namespace Android.Runtime
 	{
 		public static void UpdateIdValues() { }
 	}
-}
-
-// Placeholders so the core library's using lines resolve; the full stand-ins replace them.
-namespace Android.Widget
-{
-	public partial class Toast : Java.Lang.Object { }
-}
-
-namespace Android.Media
-{
-	public partial class MediaPlayer : Java.Lang.Object { }
 }

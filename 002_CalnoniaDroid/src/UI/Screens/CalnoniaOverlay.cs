@@ -7,6 +7,7 @@ using Android.Runtime;
 using Android.Content.PM;
 using Calnonia.Droid.UI.Controls;
 using Calnonia.BL.Managers;
+using Calnonia.BL;
 
 namespace Calnonia.Droid.UI.Screens
 {

@@ -11,7 +11,6 @@ using Calnonia.DL;
 using Calnonia.BL.Managers;
 using System.Linq;
 
-using Android.Support.V4.View;
 namespace Calnonia.Droid.UI.Screens
 {
 	/// <summary>

@@ -6,13 +6,12 @@ using Android.OS;
 using System;
 using System.Linq;
 using Android.Webkit;
-using Android.Text;
-using Android.Text.Method;
 using Android.Content.PM;
 using Calnonia.DL;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Calnonia.Droid.UI.Controls;
+using Calnonia.Core;
 
 namespace Calnonia.Droid.UI.Screens
 {

@@ -10,12 +10,12 @@ using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Android.Content.PM;
 using Calnonia.Droid.Adapters;
-using Android.Speech.Tts;
 using Android.Locations;
 using Android.Support.V4.App;
 using Android.Support.V4.Widget;
 using Android.Graphics;
 using Xamarin;
+using Calnonia.Core;
 
 namespace Calnonia.Droid.UI.Screens
 {

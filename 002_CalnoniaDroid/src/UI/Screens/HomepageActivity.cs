@@ -60,7 +60,7 @@ namespace Calnonia.Droid.UI.Screens
 
 			SetContentView(Resource.Layout.Homepage);			
 
-			SetupDrawers(bundle, CalnoniaApp.TabTypes.Home);
+			SetupDrawers(bundle, (int)CalnoniaApp.TabTypes.Home);
 
 			_homepageContent = FindViewById<WebView>(Resource.Id.HomepageContent);
 			_homepageContent.LoadUrl("file:///android_asset/"+Constants.Homepage);

@@ -11,7 +11,7 @@ using Calnonia.Droid.Adapters;
 namespace Calnonia.Droid.UI.Screens
 {
     /// <summary>
-    /// Portrait-only screen that currently only loads settings and logs the last refresh time.
+    /// Portrait-only screen showing the bundled about page.
     /// </summary>
     [Activity(Label = "Calnonia.Infocreen", ScreenOrientation = ScreenOrientation.Portrait)]
     public class InfoScreen : BaseScreen
@@ -33,6 +33,10 @@ namespace Calnonia.Droid.UI.Screens
             // Loading settings here also fails early if the settings store cannot be read.
             Calnonia.BL.Settings settings = SettingsManager.GetSettings();
             App.Write(settings.LastRefresh.ToString());
+            SetContentView(Resource.Layout.InfoScreen);
+            SetupDrawers(bundle, (int)DrawerTypes.MainMenu);
+            Android.Webkit.WebView infoContent = FindViewById<Android.Webkit.WebView>(Resource.Id.infoContent);
+            infoContent.LoadUrl("file:///android_asset/" + Constants.InfoAbout);
         }
     }
 }

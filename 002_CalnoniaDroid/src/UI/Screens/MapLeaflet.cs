@@ -18,9 +18,9 @@ using Android.Media;
 using System.IO;
 using EstimoteSdk;
 using Xamarin;
-using Android.Animation;
 using Android.Graphics;
 using Java.IO;
+using Calnonia.Core;
 
 namespace Calnonia.Droid.UI.Screens
 {

@@ -12,7 +12,6 @@ using System.Linq;
 using Calnonia.Droid;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
-using Calnonia.Services;
 using Android.Media;
 using Android.Content.PM;
 
@@ -70,7 +69,7 @@ namespace Calnonia.Droid.UI.Screens
 
                 // Resets the per-chapter popup counts, so each visit to this screen starts
                 // counting from zero.
-                CalnoniaApp.ChaptersShown = new Dictionary<int, int>();
+                App.ChaptersShown = new Dictionary<int, int>();
                 this.sets = SettingsManager.GetSettings();
 
                 if (this.sets.TrackMyPosition == 1)
@@ -130,15 +129,15 @@ namespace Calnonia.Droid.UI.Screens
         {
             this.MapLoaded = true;
 
-            App.Write(System.IO.Path.Combine(CalnoniaApp.SelectedRoute.HomePath, Constants.ResourceFolder));
+            App.Write(System.IO.Path.Combine(App.SelectedRoute.HomePath, Constants.ResourceFolder));
             
             // The local tile path is set first so the layers added next can draw over the route's
             // offline tiles.
-            this._map.LoadUrl("javascript:calnoniaMap.addLocalTilePath('file:///" + System.IO.Path.Combine(CalnoniaApp.SelectedRoute.HomePath, Constants.ResourceFolder) + "');");
-            this._map.LoadUrl("javascript:calnoniaMap.route(" + CalnoniaApp.SelectedRoute.GetJSON<Route>() + ");");
-            this._map.LoadUrl("javascript:calnoniaMap.waypoints(" + CalnoniaApp.SelectedRoute.GetJSON<Waypoints>() + ");");
-            this._map.LoadUrl("javascript:calnoniaMap.features(" + CalnoniaApp.SelectedRoute.GetJSON<Feature>() + ");");
-            this._map.LoadUrl("javascript:calnoniaMap.promotions(" + CalnoniaApp.SelectedRoute.GetJSON<Promos>() + ");");
+            this._map.LoadUrl("javascript:calnoniaMap.addLocalTilePath('file:///" + System.IO.Path.Combine(App.SelectedRoute.HomePath, Constants.ResourceFolder) + "');");
+            this._map.LoadUrl("javascript:calnoniaMap.route(" + App.SelectedRoute.GetJSON<Route>() + ");");
+            this._map.LoadUrl("javascript:calnoniaMap.waypoints(" + App.SelectedRoute.GetJSON<Waypoints>() + ");");
+            this._map.LoadUrl("javascript:calnoniaMap.features(" + App.SelectedRoute.GetJSON<Feature>() + ");");
+            this._map.LoadUrl("javascript:calnoniaMap.promotions(" + App.SelectedRoute.GetJSON<Promos>() + ");");
             // Selectors are added only after the route, waypoint, feature and promotion layers
             // they act on are in place.
             this._map.LoadUrl("javascript:calnoniaMap.addSelectors();");
@@ -152,11 +151,11 @@ namespace Calnonia.Droid.UI.Screens
 
             // The arrival point is stored with round brackets; swapping them for square ones makes
             // it a script array, e.g. "(1.5, 2.5)" becomes "[1.5, 2.5]".
-            this._map.LoadUrl("javascript:calnoniaMap.addRouteMarkers(" + CalnoniaApp.SelectedRoute.properties.start_pt + ", " + CalnoniaApp.SelectedRoute.properties.end_pt + ", " + CalnoniaApp.SelectedRoute.properties.arrival_point.Replace("(", "[").Replace(")", "]") + ");");
+            this._map.LoadUrl("javascript:calnoniaMap.addRouteMarkers(" + App.SelectedRoute.properties.start_pt + ", " + App.SelectedRoute.properties.end_pt + ", " + App.SelectedRoute.properties.arrival_point.Replace("(", "[").Replace(")", "]") + ");");
 
             // LocationManager needs these waypoints and chapters to decide when to raise Nearby.
-            LocationManager.Waypoints = WaypointManager.GetWaypointsFromJSON(System.IO.Path.Combine(CalnoniaApp.SelectedRoute.JsonPath, Constants.JSONWaypoints));
-            LocationManager.Chapters = ChapterManager.GetChapters(CalnoniaApp.SelectedRoute.id).ToList();
+            LocationManager.Waypoints = WaypointManager.GetWaypointsFromJSON(System.IO.Path.Combine(App.SelectedRoute.JsonPath, Constants.JSONWaypoints));
+            LocationManager.Chapters = ChapterManager.GetChapters(App.SelectedRoute.id).ToList();
 
             // These handlers are added here the first time, and again by OnResume only after
             // MapLoaded is true, so they are not added twice on first start.
@@ -197,7 +196,7 @@ namespace Calnonia.Droid.UI.Screens
             {
                 // Each entry is "routeId, lon, lat" as text; a failure here is logged and does not
                 // stop the timer.
-                CalnoniaApp.GeoArray.Add(CalnoniaApp.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString() + ", " + LocationManager.Lat.ToString());
+                App.GeoArray.Add(App.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString() + ", " + LocationManager.Lat.ToString());
             }
             catch (System.Exception ex)
             {
@@ -228,7 +227,7 @@ namespace Calnonia.Droid.UI.Screens
                     // stock image is picked by item type, and unknown types use the feature image.
                     if (!String.IsNullOrEmpty(image))
                     {
-                        MapOverlay.Image = "file:///" + System.IO.Path.Combine(CalnoniaApp.SelectedRoute.HomePath, Constants.ResourceFolder, image);
+                        MapOverlay.Image = "file:///" + System.IO.Path.Combine(App.SelectedRoute.HomePath, Constants.ResourceFolder, image);
                     }
                     else
                     {
@@ -350,7 +349,7 @@ namespace Calnonia.Droid.UI.Screens
 
                 // Popup counts restart on every resume, so a chapter can pop up its full number of
                 // times again.
-                CalnoniaApp.ChaptersShown = new Dictionary<int, int>();
+                App.ChaptersShown = new Dictionary<int, int>();
 
                 this.timer.Change(0, 60000);
                 Settings sets = SettingsManager.GetSettings();
@@ -457,29 +456,29 @@ namespace Calnonia.Droid.UI.Screens
                         case ItemTypes.Waypoint:
                             if (!MapOverlay.IsActive)
                             {
-                                if (CalnoniaApp.SelectedRoute.Waypoints.HasFeatures)
+                                if (App.SelectedRoute.Waypoints.HasFeatures)
                                 {
                                     // The waypoint is looked up again in the route's own list by
                                     // its numeric id, to get the route's copy with its photos and
                                     // content.
-                                    WPFeature wp = CalnoniaApp.SelectedRoute.Waypoints.features.Where(feature => feature.id == Convert.ToInt32(((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
+                                    WPFeature wp = App.SelectedRoute.Waypoints.features.Where(feature => feature.id == Convert.ToInt32(((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
                                     Chapter chapter = null;
 
                                     if (wp != null)
                                     {
                                         string img = wp.properties.inward_photo;
 
-                                        if (CalnoniaApp.SelectedRoute.has_chapters)
+                                        if (App.SelectedRoute.has_chapters)
                                         {
                                             chapter = ChapterManager.GetChapter(wp.properties.chapter_id);
 
                                             // With chapters, text that is empty in the waypoint
                                             // falls back to the chapter's text.
-                                            overlayCode = wp.properties.content_secondlang(CalnoniaApp.SecondLanguageCode);
+                                            overlayCode = wp.properties.content_secondlang(App.SecondLanguageCode);
 
                                             if (wp.properties.content == String.Empty && chapter != null)
                                             {
-                                                overlayCode = chapter.content_secondlang(CalnoniaApp.SecondLanguageCode);
+                                                overlayCode = chapter.content_secondlang(App.SecondLanguageCode);
                                             }
 
                                         }
@@ -498,7 +497,7 @@ namespace Calnonia.Droid.UI.Screens
                                             wp.properties.title = "Waypoint";
                                         }
 
-                                        overlayCode = "<strong style='font-size: 16px !important;'>" + wp.properties.title_secondlang(CalnoniaApp.SecondLanguageCode) + "</strong><br/><br/><span style='color: #999999;'>" + overlayCode + "... </span>";
+                                        overlayCode = "<strong style='font-size: 16px !important;'>" + wp.properties.title_secondlang(App.SecondLanguageCode) + "</strong><br/><br/><span style='color: #999999;'>" + overlayCode + "... </span>";
                                         App.Write(wp.properties.chapter_id.Replace("chapter_", String.Empty));
                                         // A waypoint tied to a chapter opens as a chapter popup
                                         // keyed by the chapter id; otherwise it is keyed by the
@@ -520,32 +519,32 @@ namespace Calnonia.Droid.UI.Screens
                             }
                             break;
                         case ItemTypes.Chapter:
-                            Chapter c = CalnoniaApp.SelectedRoute.GetChapters().Where(chap => chap.id == Convert.ToInt32(((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
+                            Chapter c = App.SelectedRoute.GetChapters().Where(chap => chap.id == Convert.ToInt32(((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
 
                             // Counts how often each chapter has been reached since the screen was
                             // created or resumed.
-                            if (!CalnoniaApp.ChaptersShown.ContainsKey(c.id))
+                            if (!App.ChaptersShown.ContainsKey(c.id))
                             {
-                                CalnoniaApp.ChaptersShown.Add(c.id, 1);
+                                App.ChaptersShown.Add(c.id, 1);
                             }
                             else
                             {
-                                CalnoniaApp.ChaptersShown[c.id] = CalnoniaApp.ChaptersShown[c.id] + 1;
+                                App.ChaptersShown[c.id] = App.ChaptersShown[c.id] + 1;
                             }
 
-                            overlayCode = c.content_secondlang(CalnoniaApp.SecondLanguageCode);
+                            overlayCode = c.content_secondlang(App.SecondLanguageCode);
 
                             if (overlayCode.Length > 100)
                             {
                                 overlayCode = overlayCode.Substring(0, 100);
                             }
 
-                            overlayCode = "<strong>" + c.name_secondlang(CalnoniaApp.SecondLanguageCode) + "</strong><br/><i>Sequence " + c.sequence + "</i><br/>" + overlayCode + "........";
+                            overlayCode = "<strong>" + c.name_secondlang(App.SecondLanguageCode) + "</strong><br/><i>Sequence " + c.sequence + "</i><br/>" + overlayCode + "........";
 
                             // The popup shows only while the count is within
                             // Constants.ChapterPopUpNumber; for example, with a limit of 2, the
                             // third arrival adds to the count but shows nothing.
-                            if (CalnoniaApp.ChaptersShown[c.id] <= Constants.ChapterPopUpNumber)
+                            if (App.ChaptersShown[c.id] <= Constants.ChapterPopUpNumber)
                             {
                                 ShowOverlay(ItemTypes.Chapter, null, overlayCode, c.id.ToString());
                             }
@@ -577,9 +576,9 @@ namespace Calnonia.Droid.UI.Screens
                 case "waypointPopup":
                     if (!CalnoniaOverlay.IsActive)
                     {
-                        if (CalnoniaApp.SelectedRoute.Waypoints.HasFeatures)
+                        if (App.SelectedRoute.Waypoints.HasFeatures)
                         {
-                            WPFeature wp = CalnoniaApp.SelectedRoute.Waypoints.features.Where(feature => feature.id == Convert.ToInt32(e.Id)).FirstOrDefault();
+                            WPFeature wp = App.SelectedRoute.Waypoints.features.Where(feature => feature.id == Convert.ToInt32(e.Id)).FirstOrDefault();
                             Chapter chapter = null;
 
                             if (wp != null)
@@ -588,15 +587,15 @@ namespace Calnonia.Droid.UI.Screens
                                 // inward one.
                                 string img = wp.properties.outward_photo;
 
-                                if (CalnoniaApp.SelectedRoute.has_chapters)
+                                if (App.SelectedRoute.has_chapters)
                                 {
                                     chapter = ChapterManager.GetChapter(wp.properties.chapter_id);
 
-                                    overlayCode = wp.properties.content_secondlang(CalnoniaApp.SecondLanguageCode);
+                                    overlayCode = wp.properties.content_secondlang(App.SecondLanguageCode);
 
                                     if (wp.properties.content == String.Empty && chapter != null)
                                     {
-                                        overlayCode = chapter.content_secondlang(CalnoniaApp.SecondLanguageCode);
+                                        overlayCode = chapter.content_secondlang(App.SecondLanguageCode);
                                     }
 
                                     if (chapter != null)
@@ -617,7 +616,7 @@ namespace Calnonia.Droid.UI.Screens
                                     wp.properties.title = "Waypoint";
                                 }
 
-                                overlayCode = "<strong>" + wp.properties.title_secondlang(CalnoniaApp.SecondLanguageCode) + "</strong><br/><i>Sequence " + wp.properties.sequence.ToString() + "</i><br/>" + overlayCode + "........";
+                                overlayCode = "<strong>" + wp.properties.title_secondlang(App.SecondLanguageCode) + "</strong><br/><i>Sequence " + wp.properties.sequence.ToString() + "</i><br/>" + overlayCode + "........";
                                 App.Write(wp.properties.chapter_id.Replace("chapter_", String.Empty));
                                 if (chapter != null)
                                 {
@@ -648,16 +647,16 @@ namespace Calnonia.Droid.UI.Screens
 
                         if (feature != null)
                         {
-                            if (feature.feature_desc_secondlang(CalnoniaApp.SecondLanguageCode).Length > 100)
+                            if (feature.feature_desc_secondlang(App.SecondLanguageCode).Length > 100)
                             {
-                                overlayCode = feature.feature_desc_secondlang(CalnoniaApp.SecondLanguageCode).Substring(0, 100);
+                                overlayCode = feature.feature_desc_secondlang(App.SecondLanguageCode).Substring(0, 100);
                             }
                             else
                             {
-                                overlayCode = feature.feature_desc_secondlang(CalnoniaApp.SecondLanguageCode);
+                                overlayCode = feature.feature_desc_secondlang(App.SecondLanguageCode);
                             }
 
-                            overlayCode = "<strong>" + feature.feature_name_secondlang(CalnoniaApp.SecondLanguageCode) + "</strong><br/>" + overlayCode + "........";
+                            overlayCode = "<strong>" + feature.feature_name_secondlang(App.SecondLanguageCode) + "</strong><br/>" + overlayCode + "........";
 
                             ShowOverlay(ItemTypes.Feature, feature.photo1, overlayCode, e.Id);
 

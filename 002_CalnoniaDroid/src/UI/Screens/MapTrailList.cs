@@ -17,7 +17,6 @@ using Android.Widget;
 using Android.Util ;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using SlidingMenuSharp;
 
 
 namespace Calnonia.Droid.UI.Screens

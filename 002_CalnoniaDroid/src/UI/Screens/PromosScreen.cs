@@ -9,7 +9,6 @@ using Calnonia.BL;
 using Calnonia.DL;
 using Calnonia.BL.Managers;
 using System.Linq;
-using Android.Support.V4.View;
 
 namespace Calnonia.Droid.UI.Screens
 {

@@ -10,14 +10,12 @@ using Android.Webkit;
 using System.IO;
 using Calnonia.Core;
 using Calnonia.DL;
-using Xamarin.Media;
 using Calnonia.Droid.Services;
 using Android.Locations;
 using System.Threading;
 using Xamarin.Geolocation;
 using Calnonia.Droid.Controls;
 using Android.Content.PM;
-using Android.Provider;
 using Android.Content;
 
 namespace Calnonia.Droid.UI.Screens
@@ -54,7 +52,7 @@ namespace Calnonia.Droid.UI.Screens
 
                 jsCallback = new JStoCS(this);
 
-                SetupDrawers(bundle, CalnoniaApp.TabType);
+                SetupDrawers(bundle, (int)CalnoniaApp.TabType);
                 _backcount = 0;
 
                 _webClient = new CalnoniaWebClient();
@@ -77,7 +75,7 @@ namespace Calnonia.Droid.UI.Screens
             var settings1 = SettingsManager.GetSettings();
             // The service runs only while the audio setting is 1 and direction audio is enabled.
             // Otherwise it is stopped, so it does not keep announcing after the setting changes.
-            if (settings1.AudioNotification == 1 && Calnonia.Core.Constants.enableDirectionAudio)
+            if (settings1.AudioNotification == 1 && Constants.enableDirectionAudio)
             {
                 this.StartService(new Intent(this, typeof(BackgroundLocationService)));
             }

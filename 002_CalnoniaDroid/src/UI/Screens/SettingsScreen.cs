@@ -10,8 +10,6 @@ using Android.Media;
 using Calnonia.Droid.Services;
 using Android.Runtime;
 using Calnonia.Droid.Adapters;
-using Android.Speech.Tts;
-using Android.Provider;
 using Xamarin;
 
 namespace Calnonia.Droid.UI.Screens

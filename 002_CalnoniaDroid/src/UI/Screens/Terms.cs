@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.OS;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using SlidingMenuSharp;
 using Calnonia.Core;
 using Calnonia.Droid.UI.Screens;
 using Calnonia.BL;
