@@ -78,7 +78,7 @@ namespace Calnonia.Droid
                                                           });
                                                                                      
 				}
-				Settings.InstallId = api.Register(Settings.InstallGuid, Android.OS.Build.Model, Android.OS.Build.VERSION.Codename, Convert.ToSingle(lon), Convert.ToSingle(lat), out statusMessage);
+				Settings.InstallId = api.Register(Settings.InstallGuid, Android.OS.Build.Model, Android.OS.Build.VERSION.Codename, Convert.ToSingle(lat), Convert.ToSingle(lon), out statusMessage);
 				Settings.PublisherId = ClientConstants.APIBasePublisherId;
 				// Settings are saved only for a positive InstallId. Otherwise nothing is stored
 				// and -1 is returned.

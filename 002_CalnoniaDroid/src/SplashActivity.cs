@@ -46,6 +46,8 @@ namespace Calnonia.Droid
 			// Stored before any background work starts, because CalnoniaApp.AppContext is read
 			// later for resource lookups such as BaseScreen.GetTranslation.
 			CalnoniaApp.AppContext = this.Application.ApplicationContext;
+			// The map key shows until the user closes it, for the rest of the session.
+			App.showMapKey = true;
 			
 			if(_progressDialog == null)
 			{

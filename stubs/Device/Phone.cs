@@ -15,6 +15,8 @@ namespace Calnonia.Device
 	{
 		public const string Commands = "screen [full], tap ID, type ID TEXT, select ID POS, item ID POS, js EVENT [ID], drawer POS, menu ID|home, back, dialog yes|no, gps LON LAT, beacon MAJOR MINOR RSSI, network on|off, start CLASS, wait MS, quit";
 		readonly Assembly app;
+		double[] fix; // a fix given before Start: the phone is already there when the app starts
+		bool started;
 
 		public Phone(string dataDir)
 		{
@@ -37,6 +39,8 @@ namespace Calnonia.Device
 			Java.Util.Locale.Default = new Java.Util.Locale("en", "GB");
 			Os.Network(true);
 			Os.Boot(app, DataDir);
+			started = true;
+			if (fix != null) Os.Gps(fix[0], fix[1]);
 			var launcher = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true)
 				?? throw new InvalidOperationException("the app has no MainLauncher activity");
 			Os.Launch(launcher);
@@ -52,7 +56,7 @@ namespace Calnonia.Device
 			try { result = Run(w, command.Trim()); }
 			catch (FormatException) { result = "bad arguments: " + command; }
 			catch (IndexOutOfRangeException) { result = "missing arguments: " + command; }
-			if (w[0] != "screen" && w[0] != "quit") Os.Settle(SettleCap);
+			if (started && w[0] != "screen" && w[0] != "quit") Os.Settle(SettleCap);
 			return result;
 		}
 
@@ -70,7 +74,7 @@ namespace Calnonia.Device
 				case "menu": return Os.Menu(w[1]);
 				case "back": return Os.Back();
 				case "dialog": return Os.Dialog(w[1] == "yes");
-				case "gps": Os.Gps(Num(w[1]), Num(w[2])); return "";
+				case "gps": fix = new[] { Num(w[1]), Num(w[2]) }; if (started) Os.Gps(fix[0], fix[1]); return "";
 				case "beacon": Os.Beacon(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3])); return "";
 				case "network": Os.Network(w[1] == "on"); return "";
 				case "start":

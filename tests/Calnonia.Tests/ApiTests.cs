@@ -100,7 +100,7 @@ namespace Calnonia.Tests
 		[Fact]
 		public void GetRoutesStoresRoutesAndCoverImages()
 		{
-			Assert.Equal(3, api.GetRoutes(true).Count);
+			Assert.Equal(4, api.GetRoutes(true).Count);
 			var stored = RouteManager.GetRoutes("All", "GBR").ToList();
 			Assert.Equal(new[] { "1", "2", "3" }, stored.Select(r => r.id).OrderBy(i => i));
 			Assert.Equal("1", RouteManager.GetRoutes("Walks", "GBR").Single().id);

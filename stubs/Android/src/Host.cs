@@ -18,7 +18,7 @@ namespace Android.Host
 	{
 		static BlockingCollection<Action> queue;
 		static Thread ui;
-		static int busy, work, pendingLaunches;
+		static int busy, work, pendingLaunches, poolBase;
 		static readonly List<string> events = new List<string>();
 
 		public static Assembly AppAssembly { get; private set; }
@@ -51,6 +51,9 @@ namespace Android.Host
 			Stack.Clear(); Services.Clear(); Dialogs.Clear(); Notifications.Clear(); LocationListeners.Clear();
 			lock (events) events.Clear();
 			LastFix = null;
+			ThreadPool.GetMaxThreads(out int max, out _);
+			ThreadPool.GetAvailableThreads(out int free, out _);
+			poolBase = max - free; // pool threads the host's caller keeps busy (a test runner's), not the app's
 			if (ui == null)
 			{
 				queue = new BlockingCollection<Action>();
@@ -105,7 +108,7 @@ namespace Android.Host
 			{
 				ThreadPool.GetMaxThreads(out int max, out _);
 				ThreadPool.GetAvailableThreads(out int free, out _);
-				return busy == 0 && work == 0 && ThreadPool.PendingWorkItemCount == 0 && max - free == 0;
+				return busy == 0 && work == 0 && ThreadPool.PendingWorkItemCount == 0 && max - free <= poolBase;
 			}
 		}
 

@@ -1,0 +1,185 @@
+// Jobs 14-18 and 25 (the maps, proximity and beacon popups, spoken directions) run on the device's
+// host runtime against the in-process publisher server, started as the device starts the app.
+using System.Linq;
+using System.Text.RegularExpressions;
+using Calnonia.Device;
+using Xunit;
+
+namespace Calnonia.Tests
+{
+	public class MapJobTests
+	{
+		/// <summary>The phone standing at lon/lat, past the terms, on the trail list.</summary>
+		static Phone TrailList(string lonLat)
+		{
+			var phone = new Phone(TestSetup.FreshStore());
+			phone.Do("gps " + lonLat);
+			phone.Start();
+			phone.Do("js termsAgreed 0");
+			phone.Do("js trailList 1");
+			return phone;
+		}
+
+		/// <summary>Route 1 downloaded and its trail map open, the phone standing at lon/lat.</summary>
+		static Phone TrailMap(string lonLat)
+		{
+			var phone = TrailList(lonLat);
+			phone.Do("item routeListView 0");
+			phone.Do("js startTrail 1");
+			Assert.StartsWith("activity: MapLeaflet", Screen(phone));
+			return phone;
+		}
+
+		/// <summary>Carries out the commands, then gives the screen.</summary>
+		static string Screen(Phone phone, params string[] commands)
+		{
+			foreach (string c in commands) Assert.Equal("", phone.Do(c));
+			return phone.Do("screen");
+		}
+
+		static string Overlay(string screen)
+		{
+			return screen.Contains("fragment: OverlayFragment (shown)") ? Regex.Match(screen, "tvOverlayDesc WebView page=data:(.*)").Groups[1].Value : null;
+		}
+
+		[Fact]
+		public void TrailMap_HandsTheRouteToThePageAndOpensOverlaysAndDetails()
+		{
+			using var phone = TrailMap("-3.585 52.2655");
+			string s = phone.Do("screen full");
+			foreach (string call in new[] { "showTrail({", "\"MultiLineString\"", "showFeatures({", "\"id\": 102", "showWaypoints({", "\"id\": 14", "showPromotions({", "\"id\": 202",
+				"setTrailName({\"id\":\"1\",\"name\":\"Elan Valley Reservoir Walk\"", "addRouteMarkers([-3.575, 52.27], [-3.599, 52.26], [-3.599, 52.26]);", "mapkey();", "setUserPosition(-3.585, 52.2655, 'False');" })
+				Assert.Contains(call, s);
+			Assert.Null(Overlay(s));
+
+			s = Screen(phone, "js waypointPopup 12");
+			Assert.StartsWith("Caban Coch Dam / Waypoint 2 / Turn left onto the lakeside path", Overlay(s));
+			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", s);
+			s = Screen(phone, "tap map_overlay_buttom_outer");
+			Assert.Contains("routeContent WebView page=file:///android_asset/www/WaypointDetail.html", s);
+			s = Screen(phone, "back", "js closeOverlay 0");
+			Assert.Null(Overlay(s));
+			Assert.Contains("> audio stopped: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", s);
+
+			s = Screen(phone, "js featurePopup 101");
+			Assert.Equal("Caban Coch Dam / A Victorian masonry dam finished in 1904.........", Overlay(s));
+			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/feature101.mp3", s);
+			Assert.Contains("page=file:///android_asset/www/FeatureDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+			Assert.Null(Overlay(Screen(phone, "back", "js closeOverlay 0", "js promoPopup 202")));
+			Assert.Equal("Visitor Centre Cafe / Show this page at the counter.........", Overlay(Screen(phone, "js promoPopup 201")));
+			Assert.Contains("page=file:///android_asset/www/PromoDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+
+			Assert.Contains("> brought to front: MapLeaflet", Screen(phone, "back", "drawer 1", "drawer 4"));
+			s = Screen(phone, "gps -3.592 52.2631", "wait 5200");
+			Assert.Contains("js: setUserPosition(-3.592, 52.2631, 'False');", s);
+			s = Screen(phone, "js closemapkey 0", "back", "js startTrail 1");
+			Assert.StartsWith("activity: MapLeaflet", s);
+			Assert.Contains("js: showWaypoints(", s);
+			Assert.DoesNotContain("mapkey();", s);
+		}
+
+		/// <summary>Walking away from waypoint 12 and back: its popup shows WaypointPopUpNumber times, then its
+		/// chapter's as many times (its detail plays the chapter's audio), then nothing; a waypoint without
+		/// text shows its chapter's.</summary>
+		[Fact]
+		public void ProximityPopups_OpenNearWaypointsUntilTheirCount()
+		{
+			using var phone = TrailMap("-3.585 52.2655");
+			string Visit() => Screen(phone, "js closeOverlay 0", "gps -3.577 52.269", "gps -3.5789 52.268");
+			var seen = new[] { Visit(), Visit(), Visit() }.ToList();
+			string detail = Screen(phone, "tap map_overlay_buttom_outer");
+			Assert.Contains("page=file:///android_asset/www/ChapterDetail.html", detail);
+			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", detail);
+			phone.Do("back");
+			seen.AddRange(new[] { Visit(), Visit() });
+			Assert.Equal(new[] { "Caban Coch Dam / Waypoint 2", "Caban Coch Dam / Waypoint 2", "The Dams / Waypoint 1", "The Dams / Waypoint 1", null },
+				seen.Select(x => Overlay(x) == null ? null : string.Join(" / ", Overlay(x).Split(" / ").Take(2))));
+			Assert.All(seen.Take(4), x => Assert.Contains("> vibrate: 1000 ms", x));
+			Assert.DoesNotContain("vibrate", seen[4]);
+			Assert.StartsWith("Garreg Ddu Viaduct / Waypoint 4 / The village of Cwmelan lies under the water.", Overlay(Screen(phone, "js closeOverlay 0", "gps -3.599 52.2601")));
+		}
+
+		/// <summary>distance_to_fire 1 (beacon 100/4, waypoint 13) fires when Immediate, 2 (100/1, waypoint 12)
+		/// when Near too, 3 (100/2, feature 101) when Far too, never when the proximity is unknown; 100/3 is
+		/// route 2's; a feature pops up FeaturePopUpNumber times. RSSI -60 is Immediate, -74 Near, -90 Far,
+		/// 0 unknown.</summary>
+		[Fact]
+		public void BeaconPopups_FireWithinTheirDistance()
+		{
+			using var phone = TrailMap("-3.585 52.2655");
+			foreach (var (sighting, overlay) in new[] { ("100 4 -74", null), ("100 4 -60", "Lakeside Bench / Waypoint 3"), ("100 1 -90", null),
+				("100 1 -74", "Caban Coch Dam / Waypoint 2"), ("100 2 0", null), ("100 2 -90", "Caban Coch Dam / A Victorian"),
+				("100 2 -90", "Caban Coch Dam / A Victorian"), ("100 2 -90", null), ("100 3 -60", null) })
+			{
+				string s = Screen(phone, "js closeOverlay 0", "beacon " + sighting);
+				if (overlay == null) Assert.Null(Overlay(s));
+				else
+				{
+					Assert.StartsWith(overlay, Overlay(s));
+					Assert.Contains("> vibrate: 1000 ms", s);
+				}
+			}
+		}
+
+		/// <summary>Walking up to waypoint 12 ("left") through the bands: more than AudioAlertDistance2 (30 m),
+		/// more than AudioAlertDistance3 (10 m), nearer; each band's clip plays once.</summary>
+		[Fact]
+		public void SpokenDirections_PlayEachBandOnceWhileTheSettingIsOn()
+		{
+			using var phone = TrailList("-3.585 52.2655");
+			string s = Screen(phone, "drawer 3", "select settingsAudioNotificationsSpinner 1", "tap btnSaveSettings", "drawer 0", "item routeListView 0");
+			Assert.StartsWith("activity: RouteScreen", s);
+			Assert.Contains("notification 199: Seldebex: Seldebex is tracking your location", s);
+			Assert.Contains("service: BackgroundLocationService", s);
+			string clips = string.Concat(new[] { "-3.57848 52.26826", "-3.57876 52.26812", "-3.57896 52.26802", "-3.57848 52.26826" }.Select(at => Screen(phone, "gps " + at)));
+			Assert.Equal(new[] { "left1.mp3", "left2.mp3", "left3.mp3" }, Regex.Matches(clips, "audio started: Assets/mp3/GBR/(.*)").Select(m => m.Groups[1].Value));
+
+			s = Screen(phone, "drawer 3", "select settingsAudioNotificationsSpinner 0", "tap btnSaveSettings", "back", "gps -3.5917 52.2634");
+			Assert.Contains("> service stopped: BackgroundLocationService", s);
+			Assert.Contains("activity: RouteScreen", s);
+			Assert.DoesNotContain("notification 199", s);
+			Assert.DoesNotContain("audio started", s);
+		}
+
+		[Fact]
+		public void AllTrailsMap_ShowsTheTrailsAndOpensTheChosenOne()
+		{
+			using var phone = TrailList("-3.585 52.2655");
+			string s = Screen(phone, "menu menu_map");
+			string url = PublisherServer.Url + "/api/anon_routes/1/?as_points";
+			Assert.Contains("js: showTrailLocations('" + url + "');", s);
+			Assert.Contains("js: setUserPosition(-3.585, 52.2655);", s);
+			Assert.Contains("progress: ", s);
+			string points = new System.Net.Http.HttpClient().GetStringAsync(url).Result;
+			Assert.Contains("\"id\":\"2\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[-3.511,52.301]}", points);
+			Assert.DoesNotContain("progress: ", Screen(phone, "js hideprogress 0"));
+
+			Assert.StartsWith("Elan Valley Cycle Trail /  / Cycling / 14.5km", Overlay(Screen(phone, "js routesOverlay 2")));
+			s = Screen(phone, "tap map_overlay_buttom_outer");
+			Assert.Contains("> started: HomeScreen", s);
+			Assert.StartsWith("activity: RouteScreen", s);
+			Assert.Contains("js: populate({\"id\":\"2\",\"name\":\"Elan Valley Cycle Trail\"", s);
+		}
+
+		[Fact]
+		public void MapScreen_HandsTheSelectedRouteToItsPageAndOpensOverlays()
+		{
+			using var phone = TrailList("-3.585 52.2655");
+			string s = Screen(phone, "item routeListView 0", "start MapScreen");
+			Assert.StartsWith("activity: MapScreen", s);
+			foreach (string call in new[] { "calnoniaMap.route({", "calnoniaMap.waypoints({", "calnoniaMap.features({", "calnoniaMap.promotions({", "calnoniaMap.addSelectors();",
+				"calnoniaMap.addRouteMarkers([-3.575, 52.27], [-3.599, 52.26], [-3.599, 52.26]);", "calnoniaMap.addPosition(-3.585, 52.2655, 'False');" })
+				Assert.Contains("js: " + call, s);
+
+			s = Screen(phone, "js waypointPopup 12");
+			Assert.StartsWith("Caban Coch Dam / Sequence 2 / Turn left", Overlay(s));
+			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", s);
+			Assert.Contains("page=file:///android_asset/www/WaypointDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+			Assert.Null(Overlay(Screen(phone, "back", "js closeOverlay 0")));
+			Assert.StartsWith("Caban Coch Dam / A Victorian", Overlay(Screen(phone, "js featurePopup 101")));
+			Assert.Null(Overlay(Screen(phone, "js closeOverlay 0", "js promoPopup 202")));
+			Assert.StartsWith("Visitor Centre Cafe / Show this page", Overlay(Screen(phone, "js promoPopup 201")));
+			Assert.Contains("page=file:///android_asset/www/PromoDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+		}
+	}
+}
