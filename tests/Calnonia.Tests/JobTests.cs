@@ -6,47 +6,13 @@ using System.IO;
 using System.Linq;
 using Calnonia.BL.Managers;
 using Calnonia.DAL;
-using Calnonia.Device;
 using Xunit;
+using static Calnonia.Tests.TestSetup;
 
 namespace Calnonia.Tests
 {
 	public class JobTests
 	{
-		const string Elan = "-3.575 52.27"; // route 1's start
-
-		/// <summary>The app started on a fresh phone standing at lonLat (or on the data folder given).</summary>
-		static Phone Start(string lonLat = Elan, string dir = null)
-		{
-			var phone = new Phone(dir ?? Path.Combine(TestSetup.FreshStore(), "phone"));
-			phone.Do("gps " + lonLat);
-			phone.Start();
-			return phone;
-		}
-
-		/// <summary>Past the terms, on the trail list.</summary>
-		static Phone TrailList(string lonLat = Elan)
-		{
-			var phone = Start(lonLat);
-			Assert.StartsWith("activity: HomeScreen", Screen(phone, "js termsAgreed 0", "js trailList 0"));
-			return phone;
-		}
-
-		/// <summary>Route 1 downloaded, its trail map open.</summary>
-		static Phone TrailMap()
-		{
-			var phone = TrailList();
-			Assert.StartsWith("activity: MapLeaflet", Screen(phone, "item routeListView 0", "js startTrail 1"));
-			return phone;
-		}
-
-		/// <summary>Carries out the commands, then gives the screen.</summary>
-		static string Screen(Phone phone, params string[] commands)
-		{
-			foreach (string c in commands) Assert.Equal("", phone.Do(c));
-			return phone.Do("screen full");
-		}
-
 		static string InstallId { get { return SettingsManager.GetSettings().InstallId.ToString(); } }
 
 		/// <summary>What the server kept from this phone in the given file.</summary>

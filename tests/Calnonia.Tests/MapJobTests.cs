@@ -2,41 +2,13 @@
 // host runtime against the in-process publisher server, started as the device starts the app.
 using System.Linq;
 using System.Text.RegularExpressions;
-using Calnonia.Device;
 using Xunit;
+using static Calnonia.Tests.TestSetup;
 
 namespace Calnonia.Tests
 {
 	public class MapJobTests
 	{
-		/// <summary>The phone standing at lon/lat, past the terms, on the trail list.</summary>
-		static Phone TrailList(string lonLat)
-		{
-			var phone = new Phone(TestSetup.FreshStore());
-			phone.Do("gps " + lonLat);
-			phone.Start();
-			phone.Do("js termsAgreed 0");
-			phone.Do("js trailList 1");
-			return phone;
-		}
-
-		/// <summary>Route 1 downloaded and its trail map open, the phone standing at lon/lat.</summary>
-		static Phone TrailMap(string lonLat)
-		{
-			var phone = TrailList(lonLat);
-			phone.Do("item routeListView 0");
-			phone.Do("js startTrail 1");
-			Assert.StartsWith("activity: MapLeaflet", Screen(phone));
-			return phone;
-		}
-
-		/// <summary>Carries out the commands, then gives the screen.</summary>
-		static string Screen(Phone phone, params string[] commands)
-		{
-			foreach (string c in commands) Assert.Equal("", phone.Do(c));
-			return phone.Do("screen");
-		}
-
 		static string Overlay(string screen)
 		{
 			return screen.Contains("fragment: OverlayFragment (shown)") ? Regex.Match(screen, "tvOverlayDesc WebView page=data:(.*)").Groups[1].Value : null;

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Calnonia.DL;
+using Calnonia.Device;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -33,6 +35,40 @@ namespace Calnonia.Tests
 			CalnoniaDatabase.DatabaseFilePath = Path.Combine(dir, "calnonia.db3");
 			CalnoniaDatabase.CreateNew(true);
 			return dir;
+		}
+
+		public const string Elan = "-3.575 52.27"; // route 1's start
+
+		/// <summary>The app started as the device starts it, on a fresh phone standing at lonLat (or on the data folder given).</summary>
+		public static Phone Start(string lonLat = Elan, string dir = null)
+		{
+			var phone = new Phone(dir ?? Path.Combine(FreshStore(), "phone"));
+			phone.Do("gps " + lonLat);
+			phone.Start();
+			return phone;
+		}
+
+		/// <summary>Past the terms, on the trail list.</summary>
+		public static Phone TrailList(string lonLat = Elan)
+		{
+			var phone = Start(lonLat);
+			Assert.StartsWith("activity: HomeScreen", Screen(phone, "js termsAgreed 0", "js trailList 0"));
+			return phone;
+		}
+
+		/// <summary>Route 1 downloaded, its trail map open.</summary>
+		public static Phone TrailMap(string lonLat = Elan)
+		{
+			var phone = TrailList(lonLat);
+			Assert.StartsWith("activity: MapLeaflet", Screen(phone, "item routeListView 0", "js startTrail 1"));
+			return phone;
+		}
+
+		/// <summary>Carries out the commands, then gives the screen.</summary>
+		public static string Screen(Phone phone, params string[] commands)
+		{
+			foreach (string c in commands) Assert.Equal("", phone.Do(c));
+			return phone.Do("screen full");
 		}
 	}
 }
