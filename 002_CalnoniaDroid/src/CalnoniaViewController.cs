@@ -480,7 +480,7 @@ namespace Calnonia.Droid
 					applyCustomLocale(config, App.CustomLocale);
 					if (!orig.Equals(App.CustomLocale)) {
 						Finish();
-						StartActivity(GetType());
+						StartActivity(Intent);
 					}
 			    }
 			    else {
@@ -513,7 +513,7 @@ namespace Calnonia.Droid
 		protected void applyNewLocale(Java.Util.Locale newLocale) {
 			App.CustomLocale = newLocale;
 			Finish();
-			StartActivity(GetType());
+			StartActivity(Intent);
 		}
 	}
 	

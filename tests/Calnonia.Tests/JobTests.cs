@@ -44,6 +44,14 @@ namespace Calnonia.Tests
 			}
 		}
 
+		/// <summary>Makes the trail list's refresh from the server due, as an hour after the last one.</summary>
+		static void RefreshDue()
+		{
+			var prefs = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context).Edit();
+			prefs.PutLong("lastupdate", DateTime.Now.AddMinutes(-61).ToFileTimeUtc());
+			prefs.Commit();
+		}
+
 		static void Replace(string file, string from, string to)
 		{
 			File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
@@ -72,13 +80,13 @@ namespace Calnonia.Tests
 		{
 			OtherData(data => File.WriteAllText(Path.Combine(data, "homepages.json"), "{\"type\": \"FeatureCollection\", \"features\": []}"), () =>
 			{
-				using var phone = Start();
+				using var phone = Start("-3.53 52.45"); // north of the Elan routes: 3, 2, 1 nearest first
 				string s = Screen(phone);
 				Assert.StartsWith("activity: Terms", s);
 				Assert.Contains("> started: HomeScreen", s);
 				s = Screen(phone, "js termsAgreed 0");
 				Assert.StartsWith("activity: HomeScreen", s);
-				Assert.Contains("| Elan Valley Reservoir Walk |", s);
+				Assert.Equal(new[] { "3", "2", "1" }, System.Text.RegularExpressions.Regex.Matches(s, @"img:route(\d)").Select(m => m.Groups[1].Value));
 			});
 		}
 
@@ -127,9 +135,7 @@ namespace Calnonia.Tests
 			OtherData(data => Replace(Path.Combine(data, "routes.json"), "Elan Valley Cycle Trail", "Rhayader Cycle Trail"), () =>
 			{
 				Assert.Contains("| Elan Valley Cycle Trail |", Screen(phone, "menu menu_trails")); // refreshed a moment ago
-				var prefs = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context).Edit();
-				prefs.PutLong("lastupdate", DateTime.Now.AddMinutes(-61).ToFileTimeUtc());
-				prefs.Commit();
+				RefreshDue();
 				s = Screen(phone, "menu menu_trails");
 				Assert.Contains("| Rhayader Cycle Trail |", s);
 				Assert.DoesNotContain("Elan Valley Cycle Trail", s);
@@ -154,8 +160,12 @@ namespace Calnonia.Tests
 			Assert.NotEmpty(DataManager.GetBeaconsForTrail(1));
 			Assert.Equal(new[] { "1" }, Kept("analytics_download.jsonl", "trail_id"));
 
-			string s = Screen(phone, "back", "back", "item routeListView 0");
+			// The refresh clears the route properties; they are loaded from the package on disk.
+			RefreshDue();
+			string s = Screen(phone, "menu menu_trails", "network off", "item routeListView 0");
+			phone.Do("network on");
 			Assert.StartsWith("activity: RouteScreen", s);
+			Assert.Equal("Elan Valley Reservoir Walk", RouteManager.GetAllRouteProperties("1").Single().name);
 			Assert.Equal(new[] { "1" }, Kept("analytics_download.jsonl", "trail_id"));
 		}
 
@@ -232,12 +242,12 @@ namespace Calnonia.Tests
 			Assert.Single(s.Split('\n'), l => l.Contains("img:route"));
 			Assert.Contains("| Elan Valley Cycle Trail |", s);
 
-			s = Screen(phone, "drawer 2", "select searchNearbySpinner 1", "type searchText", "tap btnSearch");
-			Assert.Equal(3, s.Split('\n').Count(l => l.Contains("img:route")));
-			Assert.DoesNotContain("Llwybr Llyn Tegid", s); // near Bala, far from here
+			s = Screen(phone, "drawer 2", "gps -3.60 52.905", "select searchNearbySpinner 1", "type searchText", "tap btnSearch"); // by Bala
+			Assert.Single(s.Split('\n'), l => l.Contains("img:route"));
+			Assert.Contains("| Llwybr Llyn Tegid |", s);
 
-			Assert.Contains("js: populate({\"id\":\"1\"", Screen(phone, "item routeListView 0"));
-			Assert.True(RouteManager.GetRoute("1").downloaded);
+			Assert.Contains("js: populate({\"id\":\"4\"", Screen(phone, "item routeListView 0"));
+			Assert.True(RouteManager.GetRoute("4").downloaded);
 		}
 
 		[Fact]
@@ -339,8 +349,11 @@ namespace Calnonia.Tests
 		public void Language_WelshGivesWelshTitlesAndSecondLanguageContent_EnglishReturns()
 		{
 			using var phone = TrailList();
-			string s = Screen(phone, "drawer 3", "select settingsUseLanguageSpinner 1", "select settingsAppLanguageSpinner 1", "tap btnSaveSettings", "drawer 0");
+			string s = Screen(phone, "item routeListView 0", "js favourite 1", "drawer 3", "select settingsUseLanguageSpinner 1", "select settingsAppLanguageSpinner 1", "tap btnSaveSettings", "drawer 1");
 			Assert.Contains("[0] img:drawable/map_highlight | Hafan", s);
+			Assert.Single(s.Split('\n'), l => l.Contains("img:route"));
+			Assert.Contains("| Elan Valley Reservoir Walk |", s); // the restart keeps the favourites request
+			s = Screen(phone, "drawer 0");
 			Assert.Single(s.Split('\n'), l => l.Contains("img:route"));
 			Assert.Contains("| Llwybr Llyn Tegid |", s);
 			s = Screen(phone, "item routeListView 0", "js startTrail 4", "drawer 1");

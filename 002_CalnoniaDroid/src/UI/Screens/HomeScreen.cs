@@ -15,6 +15,7 @@ using Calnonia.Core;
 using Calnonia.DAL;
 using Calnonia.DL;
 using Calnonia.Droid.Adapters;
+using Xamarin.Geolocation;
 
 namespace Calnonia.Droid.UI.Screens
 {
@@ -53,18 +54,33 @@ namespace Calnonia.Droid.UI.Screens
 
 			ShowProgress(Resources.GetString(Resource.String.LoadingTrails));
 			Task.Factory.StartNew(() => {
+				// The position is asked for as HomepageActivity asks, since the GeoLocator that feeds
+				// LocationManager starts only in OnResume; its last fix stands in when none comes in time.
+				double lon = LocationManager.Lon, lat = LocationManager.Lat;
+				var locator = new Geolocator(this) { DesiredAccuracy = 500 };
+				if ((searchText == null || nearby) && locator.IsGeolocationAvailable && locator.IsGeolocationEnabled)
+				{
+					Task<Position> fix = locator.GetPositionAsync(5000);
+					try
+					{
+						lon = fix.Result.Longitude;
+						lat = fix.Result.Latitude;
+					}
+					catch (AggregateException) { }
+					locator.StopListening();
+				}
 				lock (locker)
 				{
 					var settings = SettingsManager.GetSettings();
 					if (searchText == null)
 					{
 						CalnoniaApp.UpdateTrailList();
-						routes = RouteManager.GetRoutesByPosition(LocationManager.Lon, LocationManager.Lat, Utility.preferredActivity(settings.PreferedActivity), Utility.GetISORegionCode()).ToList();
+						routes = RouteManager.GetRoutesByPosition(lon, lat, Utility.preferredActivity(settings.PreferedActivity), Utility.GetISORegionCode()).ToList();
 					}
 					else if (searchText == "FAVOURITES")
 						routes = DataManager.GetFavouriteRoutes().ToList();
 					else
-						routes = new Calnonia.API.Calnonia().SearchRoutes(ClientConstants.APIBasePublisherId, searchText, nearby, LocationManager.Lon, LocationManager.Lat);
+						routes = new Calnonia.API.Calnonia().SearchRoutes(ClientConstants.APIBasePublisherId, searchText, nearby, lon, lat);
 				}
 			}).ContinueWith(t => {
 				HideProgress();
@@ -112,7 +128,8 @@ namespace Calnonia.Droid.UI.Screens
 
 		/// <summary>
 		/// Starts the per-trail popup and audio counters afresh, fetches the route's package when it
-		/// is not downloaded, not loaded or the server has a newer version, then opens the route page.
+		/// is not downloaded or the server has a newer version, loads a downloaded one that a list
+		/// refresh cleared from its unpacked package, then opens the route page.
 		/// </summary>
 		private void SelectRoute(Routes route)
 		{
@@ -130,9 +147,11 @@ namespace Calnonia.Droid.UI.Screens
 				if (update)
 					route.UpdateRoute();
 				// A refresh of the route list clears the stored route properties, so those are
-				// loaded again too.
-				if (!route.downloaded || update || route.properties == null)
+				// loaded again from the package on disk.
+				if (!route.downloaded || update)
 					DownloadRoute(route);
+				else if (route.properties == null)
+					LoadRoute(route);
 			}).ContinueWith(t => {
 				HideProgress();
 				if (t.IsFaulted)
@@ -147,15 +166,22 @@ namespace Calnonia.Droid.UI.Screens
 		}
 
 		/// <summary>
-		/// Fetches the package into the route's folder, unpacks it and loads its JSON files into the
-		/// store in place of the route's earlier rows.
+		/// Fetches the package into the route's folder, unpacks and loads it, then reports the download.
 		/// </summary>
 		private void DownloadRoute(Routes route)
 		{
 			string zipFile = Path.Combine(route.HomePath, Utility.GetURLFilename(route.url));
 			new WebClient().DownloadFile(route.url, zipFile);
 			CalnoniaApp.ExtractZipFile(zipFile, route.HomePath);
+			LoadRoute(route);
+			RouteManager.AnalyticsTrailDownloaded(route.id, SettingsManager.GetSettings().InstallId.ToString());
+		}
 
+		/// <summary>
+		/// Loads the unpacked package's JSON files into the store in place of the route's earlier rows.
+		/// </summary>
+		private void LoadRoute(Routes route)
+		{
 			string json = route.JsonPath;
 			Replace(RouteManager.GetAllRouteProperties(route.id), new List<RouteProperties> { RouteManager.GetRouteData(route.id).properties });
 			Replace(WaypointManager.GetAllWaypointProperties(route.id), WaypointManager.GetWaypointsFromJSON(Path.Combine(json, Constants.JSONWaypoints)).GetAllProperties());
@@ -168,7 +194,6 @@ namespace Calnonia.Droid.UI.Screens
 
 			route.downloaded = true;
 			RouteManager.SaveRoute(route);
-			RouteManager.AnalyticsTrailDownloaded(route.id, SettingsManager.GetSettings().InstallId.ToString());
 		}
 
 		private static void Replace<T>(IEnumerable<T> oldRows, List<T> newRows) where T : IBusinessEntity, new()
