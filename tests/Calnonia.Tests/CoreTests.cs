@@ -157,8 +157,10 @@ namespace Calnonia.Tests
 			LocationManager.Moved(0, 0, 0);
 		}
 
+		/// <summary>One Nearby a fix: a waypoint's first arrival, then its chapter's, then nothing
+		/// (WaypointPopUpNumber being 2); without its chapter the waypoint's again; new Waypoints start afresh.</summary>
 		[Fact]
-		public void Location_UpdatesAndNearbyOncePerNewWaypoint()
+		public void Location_UpdatesAndNearbyOncePerArrivalUpToThePopupCount()
 		{
 			ResetLocation();
 			var fixes = new List<LocationUpdatedEventArgs>();
@@ -177,18 +179,16 @@ namespace Calnonia.Tests
 				At(55.0005);
 				Assert.Empty(nearby);
 				LocationManager.WatchFeatures = true;
-				At(55.0002);
-				Assert.Equal(new[] { "Waypoint:1", "Chapter:11" }, nearby);
-				At(55.0001);
-				Assert.Equal(2, nearby.Count);
-				At(55.0005);
-				Assert.Equal(new[] { "Waypoint:2", "Chapter:12" }, nearby.Skip(2));
-				At(55.01);
-				Assert.Equal(4, nearby.Count);
-				At(55.0005);
-				Assert.Equal(new[] { "Waypoint:2", "Chapter:12" }, nearby.Skip(4));
-				Assert.Equal(6, fixes.Count);
-				Assert.Equal(new[] { -3, 55.0005 }, new[] { fixes[5].Lon, fixes[5].Lat });
+				foreach (double lat in new[] { 55.0002, 55.0001, 55.0005, 55.01, 55.0005, 55.0002, 55.0005, 55.0002 })
+					At(lat);
+				Assert.Equal(new[] { "Waypoint:1", "Waypoint:2", "Chapter:12", "Chapter:11" }, nearby);
+				Assert.Equal(9, fixes.Count);
+				Assert.Equal(new[] { -3, 55.0002 }, new[] { fixes[8].Lon, fixes[8].Lat });
+
+				LocationManager.Waypoints = Trail();
+				LocationManager.Chapters = null;
+				At(55.01); At(55.0005); At(55.01); At(55.0005);
+				Assert.Equal(new[] { "Waypoint:2", "Waypoint:2" }, nearby.Skip(4));
 			}
 			finally
 			{

@@ -50,24 +50,24 @@ namespace Calnonia.Tests
 			Assert.DoesNotContain("mapkey();", s);
 		}
 
-		/// <summary>Walking away from waypoint 12 and back: its popup shows WaypointPopUpNumber times, then its
-		/// chapter's as many times (its detail plays the chapter's audio), then nothing; a waypoint without
-		/// text shows its chapter's.</summary>
+		/// <summary>Walking away from waypoint 12 and back: the first arrival shows the waypoint, the second its
+		/// chapter (whose detail plays the chapter's audio), then nothing, WaypointPopUpNumber being 2; a
+		/// waypoint without text shows its chapter's.</summary>
 		[Fact]
 		public void ProximityPopups_OpenNearWaypointsUntilTheirCount()
 		{
 			using var phone = TrailMap("-3.585 52.2655");
 			string Visit() => Screen(phone, "js closeOverlay 0", "gps -3.577 52.269", "gps -3.5789 52.268");
-			var seen = new[] { Visit(), Visit(), Visit() }.ToList();
+			var seen = new[] { Visit(), Visit() }.ToList();
 			string detail = Screen(phone, "tap map_overlay_buttom_outer");
 			Assert.Contains("page=file:///android_asset/www/ChapterDetail.html", detail);
 			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", detail);
 			phone.Do("back");
-			seen.AddRange(new[] { Visit(), Visit() });
-			Assert.Equal(new[] { "Caban Coch Dam / Waypoint 2", "Caban Coch Dam / Waypoint 2", "The Dams / Waypoint 1", "The Dams / Waypoint 1", null },
+			seen.Add(Visit());
+			Assert.Equal(new[] { "Caban Coch Dam / Waypoint 2", "The Dams / Waypoint 1", null },
 				seen.Select(x => Overlay(x) == null ? null : string.Join(" / ", Overlay(x).Split(" / ").Take(2))));
-			Assert.All(seen.Take(4), x => Assert.Contains("> vibrate: 1000 ms", x));
-			Assert.DoesNotContain("vibrate", seen[4]);
+			Assert.All(seen.Take(2), x => Assert.Contains("> vibrate: 1000 ms", x));
+			Assert.DoesNotContain("vibrate", seen[2]);
 			Assert.StartsWith("Garreg Ddu Viaduct / Waypoint 4 / The village of Cwmelan lies under the water.", Overlay(Screen(phone, "js closeOverlay 0", "gps -3.599 52.2601")));
 		}
 
@@ -152,6 +152,24 @@ namespace Calnonia.Tests
 			Assert.Null(Overlay(Screen(phone, "js closeOverlay 0", "js promoPopup 202")));
 			Assert.StartsWith("Visitor Centre Cafe / Show this page", Overlay(Screen(phone, "js promoPopup 201")));
 			Assert.Contains("page=file:///android_asset/www/PromoDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+
+			// One fix near waypoint 13 opens one overlay; the next arrival its chapter's.
+			s = Screen(phone, "back", "js closeOverlay 0", "gps -3.592 52.2631");
+			Assert.DoesNotContain("crash", s);
+			Assert.StartsWith("Lakeside Bench /", Overlay(s));
+			Assert.StartsWith("The Lost Village /", Overlay(Screen(phone, "js closeOverlay 0", "gps -3.585 52.2655", "gps -3.592 52.2631")));
+		}
+
+		/// <summary>Both map pages draw promotions through map.js, which keeps those active by PromoProperties.IsActive's rule.</summary>
+		[Fact]
+		public void TrailMap_PagesDrawOnlyActivePromotions()
+		{
+			var page = new Jint.Engine().Execute("var document = { getElementById: function () { return {}; } };")
+				.Execute(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Assets", "www", "map.js")));
+			string Promo(int id, string start, string end) => "{\"type\": \"Feature\", \"geometry\": {\"type\": \"Point\", \"coordinates\": [-3.5, 52.2]}, \"properties\": {\"id\": " + id + ", \"start_date\": " + start + ", \"end_date\": " + end + "}}";
+			page.Execute("setPoints('promoPopup', {\"type\": \"FeatureCollection\", \"features\": [" + string.Join(",", Promo(1, "\"2024-01-01\"", "\"2099-12-31\""), Promo(2, "\"2020-01-01\"", "\"2021-12-31\""),
+				Promo(3, "\"2099-01-01\"", "\"2099-12-31\""), Promo(4, "null", "\"2021-12-31\""), Promo(5, "\"2024-01-01\"", "\"soon\"")) + "]}, propId);");
+			Assert.Equal("1,4", page.Evaluate("M.points.promoPopup.map(function (p) { return p.id; }).join()").ToString());
 		}
 	}
 }

@@ -10,11 +10,16 @@ function feats(g) {
 	if (g.type == 'Feature') return [g];
 	return [{ geometry: g, properties: {} }];
 }
-// Point features of one kind; the id fired is the one the C# looks the item up by.
+// Point features of one kind, promotions only while active; the id fired is the one the C# looks the item up by.
 function setPoints(ev, g, idOf) {
-	M.points[ev] = feats(g).filter(function (f) { return f.geometry && f.geometry.type == 'Point'; })
+	M.points[ev] = feats(g).filter(function (f) { return f.geometry && f.geometry.type == 'Point' && (ev != 'promoPopup' || promoActive(f.properties)); })
 		.map(function (f) { return { c: f.geometry.coordinates, id: idOf(f) }; });
 	draw();
+}
+// As PromoProperties.IsActive: a start date that can't be read is active, else the end date must be read and start <= now <= end.
+function promoActive(p) {
+	var start = Date.parse(p && p.start_date), end = Date.parse(p && p.end_date), now = Date.now();
+	return isNaN(start) || (!isNaN(end) && start <= now && now <= end);
 }
 function propId(f) { return f.properties && f.properties.id != null ? f.properties.id : f.id; }
 function featId(f) { return f.id != null ? f.id : propId(f); }

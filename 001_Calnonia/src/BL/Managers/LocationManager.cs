@@ -8,6 +8,11 @@ namespace Calnonia.BL.Managers
 {
     /// <summary>
     /// Takes the GPS fixes and tells the screens and the service what the walker is near.
+    /// A fix raises at most one Nearby event, when it brings another waypoint nearest within the
+    /// alert distance: the first arrival at a waypoint raises the Waypoint event, later ones the
+    /// Chapter event of the chapter it names (the Waypoint event again when it names none), for
+    /// ClientConstants.WaypointPopUpNumber arrivals in all; after that the waypoint raises nothing.
+    /// Setting Waypoints starts the arrivals afresh.
     /// </summary>
     public static class LocationManager
     {
@@ -15,6 +20,8 @@ namespace Calnonia.BL.Managers
         const double AlertDistance = 50;
 
         static int nearbyWaypointId;
+        static Waypoints waypoints;
+        static Dictionary<int, int> arrivals = new Dictionary<int, int>();
 
         public static event EventHandler LocationUpdated;
         public static event EventHandler Nearby;
@@ -23,7 +30,11 @@ namespace Calnonia.BL.Managers
         public static double Lon { get; private set; }
         public static double Lat { get; private set; }
 
-        public static Waypoints Waypoints { get; set; }
+        public static Waypoints Waypoints
+        {
+            get { return waypoints; }
+            set { waypoints = value; arrivals.Clear(); }
+        }
         public static List<Chapter> Chapters { get; set; }
         public static bool WatchFeatures { get; set; }
         public static bool WatchWaypointsAudio { get; set; }
@@ -54,10 +65,17 @@ namespace Calnonia.BL.Managers
             else if (WatchFeatures && nearest.id != nearbyWaypointId)
             {
                 nearbyWaypointId = nearest.id;
-                Nearby?.Invoke(null, new LocationNearbyEventArgs { ItemType = ItemTypes.Waypoint, ItemInfo = nearest });
-                Chapter chapter = (Chapters == null) ? null : Chapters.Where(c => c.chapter_id == nearest.properties.chapter_id).FirstOrDefault();
-                if (chapter != null)
-                    Nearby?.Invoke(null, new LocationNearbyEventArgs { ItemType = ItemTypes.Chapter, ItemInfo = chapter });
+                int arrival;
+                arrivals.TryGetValue(nearest.id, out arrival);
+                arrivals[nearest.id] = ++arrival;
+                if (arrival <= ClientConstants.WaypointPopUpNumber)
+                {
+                    Chapter chapter = (Chapters == null || arrival == 1) ? null : Chapters.Where(c => c.chapter_id == nearest.properties.chapter_id).FirstOrDefault();
+                    if (chapter == null)
+                        Nearby?.Invoke(null, new LocationNearbyEventArgs { ItemType = ItemTypes.Waypoint, ItemInfo = nearest });
+                    else
+                        Nearby?.Invoke(null, new LocationNearbyEventArgs { ItemType = ItemTypes.Chapter, ItemInfo = chapter });
+                }
             }
 
             if (WatchWaypointsAudio && nearest != null && nearestDistance < ClientConstants.AudioAlertDistance1)
