@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 // Resource ids of the app, in the form Xamarin.Android's build writes them; kept in step with
-// the files under Resources/ (aapt is not available here).
+// the files under Resources/.
 
 namespace Calnonia.Droid
 {

@@ -30,7 +30,7 @@ namespace Calnonia.Device
 		public string DataDir { get; }
 
 		/// <summary>Longest wait, after a command, for the app's UI and background work to settle.</summary>
-		public int SettleCap { get; set; } = 30000;
+		public int SettleCap { get; } = 30000;
 
 		public void Start()
 		{

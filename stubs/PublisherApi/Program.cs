@@ -13,15 +13,14 @@ public static class Program
 {
 	public static void Main(string[] args) => Build(args).Run();
 
-	/// <summary>Settings: --urls, --data DIR, --received DIR (or env PUBLISHER_API_RECEIVED), --ApiUser, --ApiPassword.</summary>
+	/// <summary>Settings: --urls, --data DIR, --received DIR, --ApiUser, --ApiPassword.</summary>
 	public static WebApplication Build(string[] args)
 	{
 		var app = WebApplication.CreateBuilder(args).Build();
 		var config = app.Configuration;
 		string root = app.Environment.ContentRootPath;
 		string data = config["data"] ?? Path.Combine(root, "data");
-		string received = config["received"] ?? Environment.GetEnvironmentVariable("PUBLISHER_API_RECEIVED")
-			?? Path.Combine(root, "received");
+		string received = config["received"] ?? Path.Combine(root, "received");
 		Directory.CreateDirectory(received);
 		var store = new object();
 		string[] kinds = { "", "download", "gps", "social" };

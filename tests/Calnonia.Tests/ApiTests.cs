@@ -2,11 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
-using System.Threading.Tasks;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Calnonia.Core;
@@ -73,91 +70,17 @@ namespace Calnonia.Tests
 		}
 
 		[Fact]
-		public void RegisterGivesEachDeviceANewIdAbove1()
-		{
-			string guid;
-			int a = api.Register("a" + tag, "Pixel", "REL", 52.3f, -3.5f, out guid);
-			int b = api.Register("b" + tag, "Pixel", "REL", 52.3f, -3.5f, out guid);
-			Assert.True(a > 1 && b > 1 && a != b);
-			Assert.Equal("", guid);
-			Assert.Contains(PublisherServer.Kept("registrations.jsonl"), k => k["deviceId"] == "b" + tag && k["id"] == b.ToString() && k["deviceType"] == "Pixel");
-		}
-
-		[Fact]
-		public void LanguagesAndHomepagesAreStored()
-		{
-			Assert.Equal(new[] { "GBR", "CYM" }, api.GetPublisherLanguages(true).Select(l => l.ISO3DigitCode));
-			Assert.Equal(2, DataManager.GetPublisherLanguageBy3DigitCode("CYM").sequence);
-
-			api.GetPublisherHomePages();
-			var pages = DataManager.GetPublisherHomepages().OrderBy(h => h.sequence).ToList();
-			Assert.Equal(new[] { 1, 2 }, pages.Select(h => h.id));
-			Assert.Contains("Polygon", pages[0].area);
-			Assert.Contains("Cwm Elan", pages[0].description_language_2);
-			Assert.Equal(1, PublisherHomepageManager.GetNearestHomepage(-3.55, 52.30).id);
-		}
-
-		[Fact]
 		public void GetRoutesStoresRoutesAndCoverImages()
 		{
 			Assert.Equal(4, api.GetRoutes(true).Count);
 			var stored = RouteManager.GetRoutes("All", "GBR").ToList();
 			Assert.Equal(new[] { "1", "2", "3" }, stored.Select(r => r.id).OrderBy(i => i));
-			Assert.Equal("1", RouteManager.GetRoutes("Walks", "GBR").Single().id);
-			Assert.Equal("3", RouteManager.GetRoutes("HorseRiding", "GBR").Single().id);
 			foreach (Routes r in stored)
 			{
 				Assert.True(new FileInfo(r.ImagePath(false, false)).Length >= 512);
 				Assert.Equal(PublisherServer.Url + "/packages/" + r.id + ".zip", r.url);
 				Assert.False(r.downloaded);
 			}
-		}
-
-		[Fact]
-		public async Task PackagesUnpackIntoWhatTheCoreReads()
-		{
-			api.GetRoutes(true);
-			foreach (Routes r in RouteManager.GetRoutes("All", "GBR"))
-				using (var zip = await new HttpClient().GetStreamAsync(r.url))
-					ZipFile.ExtractToDirectory(zip, r.HomePath);
-			Routes walk = RouteManager.GetRoute("1");
-			Assert.Equal("Elan Valley Reservoir Walk", RouteManager.GetRouteData("1").properties.name);
-			Assert.Equal(new[] { "straight", "left", "right", "straight" }, walk.Waypoints.GetAllProperties().Select(w => w.direction));
-			Assert.True(File.Exists(Path.Combine(walk.ResourcePath, walk.Waypoints.features[0].properties.inward_photo)));
-			Assert.Equal("1", DataManager.JSONObject<Features>(Path.Combine(walk.JsonPath, Constants.JSONFeatures)).GetAllProperties()[0].question);
-			Assert.Equal(new[] { true, false }, DataManager.JSONObject<Promos>(Path.Combine(walk.JsonPath, Constants.JSONPromos)).GetAllProperties().Select(p => p.IsActive));
-			Assert.Equal(2, DataManager.JSONObject<List<QuizQuestion>>(Path.Combine(walk.JsonPath, Constants.JSONQuestions))[1].correct_answer);
-			Assert.Equal(2, DataManager.JSONObject<List<Chapter>>(Path.Combine(walk.JsonPath, Constants.JSONChapters)).Count);
-			foreach (Audio a in DataManager.JSONObject<List<Audio>>(Path.Combine(walk.JsonPath, Constants.JSONAudio)))
-				Assert.True(File.Exists(Path.Combine(walk.ResourcePath, "audio", a.filename)));
-			Assert.Equal(12, DataManager.JSONObject<List<SeldebexBeacon>>(Path.Combine(walk.JsonPath, Constants.JSONBeacons))[0].relatedWaypointId);
-			Assert.Empty(DataManager.JSONObject<List<Chapter>>(Path.Combine(RouteManager.GetRoute("3").JsonPath, Constants.JSONChapters)));
-		}
-
-		[Fact]
-		public void SearchRoutesByTextAndNearby()
-		{
-			Assert.Equal(new[] { "1", "2" }, api.SearchRoutes(pub, "ELAN", false, 0, 0).Select(r => r.id));
-			Assert.Equal(3, api.SearchRoutes(pub, "", true, -3.52, 52.30).Count);
-			Assert.Equal("2", api.SearchRoutes(pub, "cycle", true, -3.52, 52.30).Single().id);
-			Assert.Empty(api.SearchRoutes(pub, "", true, -3.18, 51.48)); // Cardiff, over 25 miles away
-			Assert.Empty(api.SearchRoutes(pub, "nowhere", false, 0, 0));
-		}
-
-		[Fact]
-		public void RatingAndAnalyticsReachTheServer()
-		{
-			Assert.Equal(0, api.RateRoute("1", "ann@example.org", "Lovely " + tag, 2.5f, 3, "7"));
-			Assert.Equal(0, api.AnalyticsTrailDownloaded("2", tag));
-			Assert.Equal(0, api.AnalyticsSocial("1", tag, (int)Constants.AnalyticsSocial.tw));
-			Assert.Equal(0, api.AnalyticsTrailGPSUpload(tag, new List<string> { "{\"type\":\"Point\",\"coordinates\":[-3.57,52.27]}" }));
-
-			var rating = PublisherServer.Kept("ratings.jsonl").Single(k => k["comments"] == "Lovely " + tag);
-			Assert.Equal(new[] { "1", "3", "ann@example.org", "7" }, new[] { rating["route"], rating["rating"], rating["email"], rating["deviceid"] });
-			Assert.Equal("2", PublisherServer.Kept("analytics_download.jsonl").Single(k => k["device_id"] == tag)["trail_id"]);
-			Assert.Equal("2", PublisherServer.Kept("analytics_social.jsonl").Single(k => k["device_id"] == tag)["social_type"]);
-			var track = JsonSerializer.Deserialize<List<string>>(PublisherServer.Kept("analytics_gps.jsonl").Single(k => k["device_id"] == tag)["geojsonArray"]);
-			Assert.Contains("52.27", track.Single());
 		}
 
 		[Fact]

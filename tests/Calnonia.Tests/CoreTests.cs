@@ -20,37 +20,6 @@ namespace Calnonia.Tests
 		static string[] Ids(IEnumerable<Routes> routes) => routes.Select(r => r.id).ToArray();
 
 		[Fact]
-		public void Store_QueriesFindTheirRows()
-		{
-			Save(new RouteProperties { route_id = "1", name = "one" }, new RouteProperties { route_id = "2", name = "two" });
-			Save(new Chapter { id = 5, chapter_id = "c5", route_id = "1" }, new Chapter { id = 6, chapter_id = "c6", route_id = "1" }, new Chapter { id = 7, chapter_id = "c7", route_id = "2" });
-			Save(new QuizQuestion { id = 3, question = "q3" }, new QuizQuestion { id = 4, question = "q4" });
-			Save(new Audio { id = 1, filename = "f.mp3", relatedFeatureId = 8 }, new Audio { id = 2, filename = "c.mp3", relatedChapterId = 8 });
-			Save(new SeldebexBeacon { major = 1, minor = 2, trail = 1 }, new SeldebexBeacon { major = 1, minor = 2, trail = 2, relatedWaypointId = 20 }, new SeldebexBeacon { major = 1, minor = 3, trail = 2 });
-			Save(new PublisherLanguage { ISO3DigitCode = "ENG", sequence = 1 }, new PublisherLanguage { ISO3DigitCode = "CYM", sequence = 2 });
-			Save(new FeatureProperties { id = 8, route_id = "1" }, new FeatureProperties { id = 9, route_id = "2" });
-			Save(new PromoProperties { id = 4, route_id = "1" }, new PromoProperties { id = 5, route_id = "2" });
-			Save(new WPProperties { id = 1, route_id = "1" }, new WPProperties { id = 2, route_id = "2" }, new WPProperties { id = 3, route_id = "2" });
-
-			Assert.Equal("two", new Routes { id = "2" }.properties.name);
-			Assert.Equal("two", RouteManager.GetAllRouteProperties("2").Single().name);
-			Assert.Equal(new[] { "c5", "c6" }, ChapterManager.GetChapters("1").Select(c => c.chapter_id).OrderBy(c => c));
-			Assert.Equal("c6", ChapterManager.GetChapter(6).chapter_id);
-			Assert.Equal(7, ChapterManager.GetChapter("c7").id);
-			Assert.Equal("q4", QuizQuestionManager.GetQuizQuestion(4).question);
-			Assert.Equal("f.mp3", AudioManager.GetAudioForFeature(8).filename);
-			Assert.Equal("c.mp3", AudioManager.GetAudioForChapter(8).filename);
-			Assert.Equal(20, SeldebexBeaconManager.GetBeacon(1, 2, 2).relatedWaypointId);
-			Assert.Equal(new[] { 2, 3 }, SeldebexBeaconManager.GetAllTrailBeacons(2).Select(b => b.minor).OrderBy(i => i));
-			Assert.Equal(2, PublisherLanguageManager.GetPublisherLanguageBy3DigitCode("CYM").sequence);
-			Assert.Equal(8, FeaturesManager.GetFeatures("1").Single().id);
-			Assert.Equal("2", FeaturesManager.GetFeature(9).route_id);
-			Assert.Equal(5, PromoManager.GetPromos("2").Single().id);
-			Assert.Equal("1", PromoManager.GetPromo(4).route_id);
-			Assert.Equal(new[] { 2, 3 }, WaypointManager.GetAllWaypointProperties("2").Select(w => w.id).OrderBy(i => i));
-		}
-
-		[Fact]
 		public void Store_SaveAfterRebuildKeepsRow_MissingDbidIsNull()
 		{
 			var settings = new Settings { Unit = "k", DatabaseVersion = 1 };

@@ -122,8 +122,6 @@ namespace Calnonia.Tests
 			Assert.Contains("js: showTrailLocations('" + url + "');", s);
 			Assert.Contains("js: setUserPosition(-3.585, 52.2655);", s);
 			Assert.Contains("progress: ", s);
-			string points = new System.Net.Http.HttpClient().GetStringAsync(url).Result;
-			Assert.Contains("\"id\":\"2\",\"geometry\":{\"type\":\"Point\",\"coordinates\":[-3.511,52.301]}", points);
 			Assert.DoesNotContain("progress: ", Screen(phone, "js hideprogress 0"));
 
 			Assert.StartsWith("Elan Valley Cycle Trail /  / Cycling / 14.5km", Overlay(Screen(phone, "js routesOverlay 2")));

@@ -16,7 +16,7 @@ namespace Calnonia.DL
 	{
 		static object locker = new object ();
 		static SQLiteConnection connection;
-		static string databaseFilePath = Path.Combine (Android.OS.Environment.DataRoot, "calnonia.db3");
+		static string databaseFilePath = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), "calnonia.db3");
 
 		static readonly Type[] tables = {
 			typeof(Settings), typeof(Routes), typeof(RouteProperties), typeof(Favorite), typeof(Chapter),

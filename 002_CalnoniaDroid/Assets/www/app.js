@@ -12,22 +12,18 @@ function applyLabels(l) {
 	var els = document.querySelectorAll('[data-label]');
 	for (var i = 0; i < els.length; i++) { var k = els[i].getAttribute('data-label'); if (l[k]) els[i].textContent = l[k]; }
 }
-// Quiz question: its text, answers answer1..n (or answer_1..n) as buttons, correct_answer as number or text.
+// Quiz question (QuizQuestion): its question, answer_1..answer_3 as buttons, correct_answer the number of the right one.
 function showQuestion(q) {
 	if (!q) return;
-	var text = q.question || q.title || q.name, answers = [], h = '', k;
-	for (k in q) if (/^answer_?\d+$/.test(k) && q[k]) answers.push(q[k]);
-	h = '<b>' + esc(text) + '</b><br/>';
-	for (var i = 0; i < answers.length; i++) h += '<button onclick="answer(' + (i + 1) + ',this)">' + esc(answers[i]) + '</button><br/>';
+	var answers = [q.answer_1, q.answer_2, q.answer_3], h = '<b>' + esc(q.question) + '</b><br/>';
+	for (var i = 0; i < answers.length; i++) if (answers[i]) h += '<button onclick="answer(' + (i + 1) + ')">' + esc(answers[i]) + '</button><br/>';
 	h += '<span id="quizResult"></span>';
-	window.quiz = { q: q, answers: answers };
+	window.quiz = q;
 	setHtml('question', h);
 	$('question').className = 'box';
 }
-function answer(n, btn) {
-	var c = quiz.q.correct_answer != null ? quiz.q.correct_answer : quiz.q.correct;
-	var ok = c == null ? null : (c == n || c == quiz.answers[n - 1]);
-	setText('quizResult', ok == null ? 'Answer: ' + btn.textContent : ok ? 'Correct!' : 'Not quite, try again.');
+function answer(n) {
+	setText('quizResult', quiz.correct_answer == n ? 'Correct!' : 'Not quite, try again.');
 }
 function esc(s) { var d = document.createElement('div'); d.textContent = s == null ? '' : s; return d.innerHTML; }
 // Audio buttons fire play<Kind>Audio / stop<Kind>Audio with the item id when the item has audio.

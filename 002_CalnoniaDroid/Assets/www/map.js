@@ -72,15 +72,9 @@ function mapTap(e) {
 	if (ev) { if (M.selectable) fire(ev, t.getAttribute('data-id')); }
 	else fire('closeOverlay', 0);
 }
-// A point given as [a, b] or "(a, b)" in either order: the order nearer the drawn data is taken as [lon, lat].
+// A point of the route data's, [lon, lat]; null when it has none.
 function lonLat(v) {
-	if (typeof v == 'string') v = v.replace(/[()\[\]]/g, '').split(',').map(parseFloat);
-	if (v && v.coordinates) v = v.coordinates;
-	if (!v || v.length < 2 || isNaN(v[0]) || isNaN(v[1])) return null;
-	var a = allCoords();
-	if (!a.length) return [v[0], v[1]];
-	var d = function (x, y) { return Math.abs(x - a[0][0]) + Math.abs(y - a[0][1]); };
-	return d(v[0], v[1]) <= d(v[1], v[0]) ? [v[0], v[1]] : [v[1], v[0]];
+	return v && v.length >= 2 && !isNaN(v[0]) && !isNaN(v[1]) ? [v[0], v[1]] : null;
 }
 function addRouteMarkers(start, end, arrival) {
 	M.marks = [];
