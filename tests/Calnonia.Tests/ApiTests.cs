@@ -1,6 +1,7 @@
 // Tests of the REST client (Calnonia.API.Calnonia) against the publisher API stand-in run in-process.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -8,6 +9,7 @@ using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Calnonia.Core;
 using Calnonia.DAL;
+using Calnonia.DL;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
@@ -81,6 +83,17 @@ namespace Calnonia.Tests
 				Assert.Equal(PublisherServer.Url + "/packages/" + r.id + ".zip", r.url);
 				Assert.False(r.downloaded);
 			}
+
+			// A route published anew gets its cover fetched again; the local stamp stays.
+			Routes one = stored.Single(r => r.id == "1");
+			string cover = one.ImagePath(false, false);
+			byte[] image = File.ReadAllBytes(cover);
+			File.WriteAllBytes(cover, new byte[600]);
+			one.published = "2000-01-01 00:00:00";
+			CalnoniaDatabase.SaveItem(one);
+			api.GetRoutes(true);
+			Assert.Equal(image, File.ReadAllBytes(cover));
+			Assert.Equal(one.published, RouteManager.GetRoute("1").published);
 		}
 
 		[Fact]
@@ -93,9 +106,21 @@ namespace Calnonia.Tests
 
 			var reports = PublisherServer.Kept("reports.jsonl");
 			var withPhoto = reports.Single(k => k["comments"] == "Fallen tree " + tag);
-			Assert.Equal(new[] { "1", "52.27", "-3.58", "Ann" }, new[] { withPhoto["route_id"], withPhoto["latitude"], withPhoto["longitude"], withPhoto["name"] });
+			Assert.Equal(new[] { "1", "52.2712", "-3.5801", "Ann" }, new[] { withPhoto["route_id"], withPhoto["latitude"], withPhoto["longitude"], withPhoto["name"] });
 			Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(Path.Combine(PublisherServer.Received, withPhoto["image"])));
 			Assert.False(reports.Single(k => k["comments"] == "Gate broken " + tag).ContainsKey("image"));
+		}
+
+		[Fact]
+		public void SearchRoutes_NearbyInACommaDecimalCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Assert.Equal(new[] { "4" }, api.SearchRoutes(pub, "", true, -3.6, 52.905).Select(r => r.id)); // by Bala
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		[Fact]
@@ -122,12 +147,12 @@ namespace Calnonia.Tests
 			PublisherServer.App.Configuration["ApiPassword"] = "changed";
 			try
 			{
-				Assert.Equal(1, api.Register("r" + tag, "Pixel", "REL", 0, 0, out guid));
+				Assert.Equal(0, api.Register("r" + tag, "Pixel", "REL", 0, 0, out guid));
 				Assert.Empty(api.GetRoutes(true));
 				Assert.Empty(api.SearchRoutes(pub, "elan", false, 0, 0));
 				Assert.Equal(2, api.GetPublisherLanguages(true).Count); // the stored ones
 				Assert.Null(api.GetRoute("1").properties);
-				Assert.Equal(0, api.RateRoute("1", "", "refused " + tag, 1, 1, "7")); // an HTTP error counts as sent
+				Assert.Equal(2, api.RateRoute("1", "", "refused " + tag, 1, 1, "7"));
 				Assert.Equal(1, api.ReportProblem("1", "", "", "refused " + tag, 0, 0, "", false));
 				Assert.DoesNotContain(PublisherServer.Kept("ratings.jsonl"), k => k["comments"] == "refused " + tag);
 			}
@@ -136,7 +161,7 @@ namespace Calnonia.Tests
 			PublisherServer.Stop();
 			try
 			{
-				Assert.Equal(1, api.Register("s" + tag, "Pixel", "REL", 0, 0, out guid));
+				Assert.Equal(0, api.Register("s" + tag, "Pixel", "REL", 0, 0, out guid));
 				Assert.Empty(api.GetRoutes(true));
 				Assert.Empty(api.GetAPIResponse<List<Routes>>(url));
 				Assert.Equal(2, api.GetPublisherLanguages(true).Count);

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
 using Calnonia.Core;
 using Calnonia.DAL;
 using Calnonia.DL;
+using System.Xml.Serialization;
 using Xunit;
 
 namespace Calnonia.Tests
@@ -89,13 +91,35 @@ namespace Calnonia.Tests
 		[Fact]
 		public void GetRoutesByPosition_NearestFirstUnparseableLast()
 		{
-			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			Save(
 				new Routes { id = "bad", start_pt_lng = "", start_pt_lat = "x", trail_language = "GBR" },
 				new Routes { id = "far", start_pt_lng = "-1", start_pt_lat = "55", trail_language = "GBR" },
 				new Routes { id = "near", start_pt_lng = "-3.1", start_pt_lat = "55", trail_language = "GBR" },
 				new Routes { id = "mid", start_pt_lng = "-3", start_pt_lat = "55.5", trail_language = "GBR" });
-			Assert.Equal(new[] { "near", "mid", "far", "bad" }, Ids(RouteManager.GetRoutesByPosition(-3, 55, "All", "GBR")));
+			var culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal separator
+				Assert.Equal(new[] { "near", "mid", "far", "bad" }, Ids(RouteManager.GetRoutesByPosition(-3, 55, "All", "GBR")));
+			}
+			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
+		public void Xml_RouteAndChapterSerialise()
+		{
+			T RoundTrip<T>(T item)
+			{
+				var xml = new XmlSerializer(typeof(T));
+				var text = new StringWriter();
+				xml.Serialize(text, item);
+				return (T)xml.Deserialize(new StringReader(text.ToString()));
+			}
+			var route = RoundTrip(new Route { id = 2, geometry = new RouteGeometry { coordinates = new List<List<List<double>>> { new List<List<double>> { new List<double> { -3.5, 52.3 } } } },
+				properties = new RouteProperties { publisher = "P", promos = 1, description = "D", duration = 2.5 } });
+			Assert.Equal(new List<double> { -3.5, 52.3 }, route.geometry.coordinates[0][0]);
+			Assert.Equal("P 1 D 2.5", string.Join(" ", route.properties.publisher, route.properties.promos, route.properties.description, route.properties.duration.ToString(CultureInfo.InvariantCulture)));
+			Assert.NotNull(RoundTrip(new Chapter { id = 3, name = "N", geometry = new ChapterGeometry() }).geometry);
 		}
 
 		[Fact]

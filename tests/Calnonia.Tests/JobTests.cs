@@ -308,7 +308,7 @@ namespace Calnonia.Tests
 			s = Screen(phone, "type reportComments Fallen tree", "select reportKeepInformedSpinner 1", "tap btnReport");
 			Assert.Contains("dialog: Alert / Thank you, your report was sent.", s);
 			var report = PublisherServer.Kept("reports.jsonl").Last(k => k["name"] == "Ann" && k["comments"] == "Fallen tree");
-			Assert.Equal(new[] { "1", "52.27", "-3.58", "True" }, new[] { report["route_id"], report["latitude"], report["longitude"], report["subscribe"] });
+			Assert.Equal(new[] { "1", "52.2712", "-3.5801", "True" }, new[] { report["route_id"], report["latitude"], report["longitude"], report["subscribe"] });
 
 			PublisherServer.App.Configuration["ApiPassword"] = "changed";
 			try { s = Screen(phone, "dialog yes", "type reportComments Refused", "tap btnReport"); }

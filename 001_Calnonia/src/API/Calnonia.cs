@@ -190,8 +190,8 @@ namespace Calnonia.API
 		}
 
 		/// <summary>
-		/// Returns the server's "id" field on success and 1 on any exception, so a caller cannot
-		/// tell an id of 1 from a failure. installGuid is always left empty.
+		/// Returns the server's "id" field on success and 0 on any exception. installGuid is always
+		/// left empty.
 		/// </summary>
 		public int Register(string installID,string devType,string manuf,float lat,float lon,out string installGuid)
 		{
@@ -206,10 +206,8 @@ namespace Calnonia.API
 			request.AddParameter ("deviceId", installID.ToString());
 			request.AddParameter ("deviceType", devType);
 			request.AddParameter ("manufacturer", manuf);
-			// float.ToString() uses the current culture, so on some devices the decimal separator
-			// is a comma.
-			request.AddParameter("lat",lat.ToString());
-			request.AddParameter("lo",lon.ToString());
+			request.AddParameter("lat",lat.ToString(CultureInfo.InvariantCulture));
+			request.AddParameter("lo",lon.ToString(CultureInfo.InvariantCulture));
 			request.Timeout = Constants.APITimeout;
 
 			App.Write ("POSTING REST");
@@ -222,7 +220,7 @@ namespace Calnonia.API
 				var jsonvalue = JsonValue.Parse(contentString);
 				success = (int)jsonvalue ["id"];
 			} catch (Exception e) {
-				success = 1; // error
+				success = 0; // error
 				App.Write ("REST Exception " + e.Message);
 			}
 			App.Write ("POST Complete");
@@ -374,8 +372,8 @@ namespace Calnonia.API
 		}
 
 		/// <summary>
-		/// Returns 0 on success, 2 when RestSharp reports a transport error, and 1 on an exception.
-		/// HTTP error status codes still count as success.
+		/// Returns 0 on success, 2 when RestSharp reports a transport error or the server an HTTP
+		/// error status, and 1 on an exception.
 		/// </summary>
 		public int RateRoute (string route_id, string email, string comments, float duration,int rating, string installid)
 		{
@@ -389,12 +387,12 @@ namespace Calnonia.API
 			request.AddParameter ("rating", rating);
 			request.AddParameter ("email", email);
 			request.AddParameter ("comments", comments);
-			request.AddParameter ("duration", duration);
+			request.AddParameter ("duration", duration.ToString(CultureInfo.InvariantCulture));
 			request.Timeout = Constants.APITimeout;
 			App.Write ("POSTING rating");
 			try {
 				var response = client.Execute (request);
-				if (!string.IsNullOrEmpty(response.ErrorMessage))
+				if (!response.IsSuccessful)
 				{
 					ret = 2; // Error
 					App.Write (response.ErrorMessage);
@@ -426,7 +424,7 @@ namespace Calnonia.API
 			App.Write ("POSTING trail downloaded analytics");
 			try {
 				var response = client.Execute (request);
-				if (!string.IsNullOrEmpty(response.ErrorMessage))
+				if (!response.IsSuccessful)
 				{
 					ret = 2; // Error
 					App.Write (response.ErrorMessage);
@@ -456,7 +454,7 @@ namespace Calnonia.API
 			App.Write ("POSTING trail social analytics");
 			try {
 				var response = client.Execute (request);
-				if (!string.IsNullOrEmpty(response.ErrorMessage))
+				if (!response.IsSuccessful)
 				{
 					ret = 2; // Error
 					App.Write (response.ErrorMessage);
@@ -496,7 +494,7 @@ namespace Calnonia.API
 
 				App.Write ("POSTING trail gps data analytics");
 				var response = client.Execute (request);
-				if (!string.IsNullOrEmpty(response.ErrorMessage)) {
+				if (!response.IsSuccessful) {
 					ret = 2; // Error
 					App.Write (response.ErrorMessage);
 				}
@@ -525,10 +523,9 @@ namespace Calnonia.API
 			request.AddParameter ("email", email);
 			request.AddParameter ("name", name);
 			request.AddParameter ("comments", comments);
-			// Coordinates are rounded to two decimals with the invariant culture. For example,
-			// 51.4567 is sent as "51.46".
-			request.AddParameter ("latitude", lat.ToString("0.00", CultureInfo.InvariantCulture));
-			request.AddParameter ("longitude", lon.ToString("0.00", CultureInfo.InvariantCulture));
+			// Coordinates are sent in full with the invariant culture, e.g. 51.4567 as "51.4567".
+			request.AddParameter ("latitude", lat.ToString(CultureInfo.InvariantCulture));
+			request.AddParameter ("longitude", lon.ToString(CultureInfo.InvariantCulture));
 			request.AddParameter ("subscribe", subscribe);
 			request.Timeout = Constants.APITimeout;
 
@@ -563,11 +560,11 @@ namespace Calnonia.API
 			// lat.
 			if (!nearby) 
 			{
-				url = string.Format (this.APIRouteSearch, publisherId,searchString); 
+				url = string.Format (this.APIRouteSearch, publisherId,Uri.EscapeDataString(searchString)); 
 			} 
 			else 
 			{
-				url = string.Format (this.APIRouteSearchNear, publisherId, searchString, this.APIRouteSearchDistance, lon, lat);
+				url = string.Format (CultureInfo.InvariantCulture, this.APIRouteSearchNear, publisherId, Uri.EscapeDataString(searchString), this.APIRouteSearchDistance, lon, lat);
 			}
 
 			var request = new RestRequest(url, RestSharp.Method.GET);

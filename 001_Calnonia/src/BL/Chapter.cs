@@ -38,7 +38,7 @@ namespace Calnonia.BL
 		/// Not stored in SQLite. It only travels with the serialised object.
 		/// </summary>
 		[Calnonia.DL.SQLite.Ignore]
-		[XmlAttribute("geo")]
+		[XmlElement("geo")]
 	    public ChapterGeometry geometry { get; set; }
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 using System.Net;
@@ -32,7 +33,7 @@ namespace Calnonia.BL
         /// geometry class
         /// </summary>
         [Ignore]
-        [XmlAttribute(AttributeName = "g")]
+        [XmlElement(ElementName = "g")]
         public RouteGeometry geometry { get; set; }
 
         /// <summary>
@@ -45,7 +46,7 @@ namespace Calnonia.BL
         /// Properties class containing some main data about route.
         /// </summary>
         [Ignore]
-        [XmlAttribute(AttributeName = "p")]
+        [XmlElement(ElementName = "p")]
         public RouteProperties properties { get; set; }
 
         /// <summary>
@@ -75,7 +76,7 @@ namespace Calnonia.BL
         /// <summary>
         /// Route co-ordinates
         /// </summary>
-        [XmlAttribute(AttributeName = "c")]
+        [XmlArray(ElementName = "c")]
         [Ignore]
         public List<List<List<double>>> coordinates { get; set; }
     }
@@ -111,11 +112,7 @@ namespace Calnonia.BL
         [XmlAttribute(AttributeName = "cat")]
         public string category { get; set; }
 
-        /// <summary>
-        /// Publisher and promos share the attribute name "p". Description and duration share "d".
-        /// XmlSerializer does not accept two members with the same attribute name in one type.
-        /// </summary>
-        [XmlAttribute(AttributeName="p")]
+        [XmlAttribute(AttributeName="pu")]
         public string publisher { get; set; }
 
         [XmlAttribute(AttributeName = "fi")]
@@ -169,7 +166,7 @@ namespace Calnonia.BL
         [XmlAttribute(AttributeName = "l")]
         public double length { get; set; }
 
-        [XmlAttribute(AttributeName = "d")]
+        [XmlAttribute(AttributeName = "du")]
         public double duration { get; set; }
 
         [XmlAttribute(AttributeName = "id")]
@@ -466,7 +463,7 @@ namespace Calnonia.BL
                 {
                     try
                     {
-                        WebClient wc = new WebClient();
+                        using WebClient wc = new WebClient();
                         // Asks for a version 200 wide. On failure the error is logged and an empty
                         // path is returned, so callers must check for the empty string.
                         wc.DownloadFile(this.cover_image + "?width=200", path);
@@ -523,12 +520,11 @@ namespace Calnonia.BL
             double dist = 1000000;
         try
         {
-            // double.Parse follows the device culture, so "51.5" can fail to parse where the
-            // decimal separator is a comma. The catch then leaves the fallback distance in place.
-            double dlat1 = this.ToRad(lat - double.Parse(start_pt_lat)); //distance between latitudes
-            double dlon1 = this.ToRad(lng - double.Parse(start_pt_lng)); //distance between longitudes
+            // The stored coordinates use a dot, whatever the device culture.
+            double dlat1 = this.ToRad(lat - double.Parse(start_pt_lat, CultureInfo.InvariantCulture)); //distance between latitudes
+            double dlon1 = this.ToRad(lng - double.Parse(start_pt_lng, CultureInfo.InvariantCulture)); //distance between longitudes
             double a11, a12;
-            a11 = Math.Pow(Math.Sin(dlat1 / 2), 2) + Math.Cos(this.ToRad(double.Parse(start_pt_lat))) * Math.Cos(this.ToRad(lat)) * Math.Pow(Math.Sin(dlon1 / 2), 2);
+            a11 = Math.Pow(Math.Sin(dlat1 / 2), 2) + Math.Cos(this.ToRad(double.Parse(start_pt_lat, CultureInfo.InvariantCulture))) * Math.Cos(this.ToRad(lat)) * Math.Pow(Math.Sin(dlon1 / 2), 2);
             // c = 2·atan2(√a, √(1−a)) gives the central angle in radians. For example, points 1°
             // of latitude apart give about 111.2 km.
             a12 = 2 * Math.Atan2(Math.Sqrt(a11), Math.Sqrt(1 - a11));

@@ -286,8 +286,7 @@ namespace Calnonia.Core
 
         /// <summary>
         /// Rebuilds each feature with only its geometry and properties, dropping any other members
-        /// such as id or crs. On any error the partially built text is returned, which may be
-        /// invalid JSON; a missing file returns "".
+        /// such as id or crs. On any error, a missing file included, "" is returned.
         /// </summary>
         public static string NetTopologyFormattedGeoJSONFeatureCollectionString(string jsonFilePath)
         {
@@ -326,6 +325,7 @@ namespace Calnonia.Core
             catch(Exception ex)
             {
                 App.Write("An error occured formatteding GeoJSON in Utility.NetTopologyFormattedGeoJSONFeatureCollectionString " + ex.Message);
+                json.Clear();
             }
             return json.ToString();
         }
@@ -333,7 +333,7 @@ namespace Calnonia.Core
 
         /// <summary>
         /// Same reshaping for a single Feature; a missing geometry or properties member throws and
-        /// the partial text is returned.
+        /// "" is returned.
         /// </summary>
         public static string NetTopologyFormattedGeoJSONFeatureString(string jsonFilePath)
         {
@@ -353,6 +353,7 @@ namespace Calnonia.Core
             catch(Exception ex)
             {
                 App.Write("An error occured formatteding GeoJSON in Utility.NetTopologyFormattedGeoJSONFeatureCollectionString " + ex.Message);
+                json.Clear();
             }
 
             return json.ToString();
