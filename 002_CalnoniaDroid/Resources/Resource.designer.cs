@@ -270,6 +270,8 @@ namespace Calnonia.Droid
 			public const int txtName = 2131099705;
 			// aapt resource value: 0x7F06003A
 			public const int weathericon = 2131099706;
+			// aapt resource value: 0x7F06003B
+			public const int btnRegister = 2131099707;
 
 			private Id()
 			{
@@ -318,6 +320,8 @@ namespace Calnonia.Droid
 			public const int Settings = 2130903058;
 			// aapt resource value: 0x7F030013
 			public const int Terms = 2130903059;
+			// aapt resource value: 0x7F030014
+			public const int Splash = 2130903060;
 
 			private Layout()
 			{
@@ -486,6 +490,8 @@ namespace Calnonia.Droid
 			public const int WaypointLabel = 2131165257;
 			// aapt resource value: 0x7F07004A
 			public const int Yes = 2131165258;
+			// aapt resource value: 0x7F07004B
+			public const int Register = 2131165259;
 
 			private String()
 			{

@@ -65,9 +65,10 @@ namespace Calnonia.Droid
 				    	DesiredAccuracy = 50
 					};
 				
-				// If geolocation is unavailable or disabled, 0,0 is sent as the position. The
-				// lookup waits up to 10000 ms for a fix.
+				// If geolocation is unavailable or disabled, or no fix comes within 10000 ms, 0,0
+				// is sent as the position. Registration waits for the lookup.
 				if (geolocator.IsGeolocationAvailable && geolocator.IsGeolocationEnabled) {
+					try {
 					geolocator.GetPositionAsync (10000).ContinueWith (t => {
                                                            App.Write (string.Format ("Position Status: {0}", t.Result.Timestamp));
                                                            App.Write (string.Format ("Position Latitude: {0}", t.Result.Latitude));
@@ -75,7 +76,9 @@ namespace Calnonia.Droid
                                                            lon = t.Result.Longitude;
                                                            lat = t.Result.Latitude;
                                                            geolocator.StopListening();
-                                                          });
+                                                          }).Wait();
+					}
+					catch (AggregateException) { }
                                                                                      
 				}
 				Settings.InstallId = api.Register(Settings.InstallGuid, Android.OS.Build.Model, Android.OS.Build.VERSION.Codename, Convert.ToSingle(lat), Convert.ToSingle(lon), out statusMessage);

@@ -186,11 +186,12 @@ namespace Calnonia.Droid
                             audioPlayer.Reset();
                         }
 
-                        // A fresh player is created for every track; the previous one is stopped
-                        // above but not released.
+                        // A fresh player is created for every track; the previous one is released.
+                        audioPlayer.Release();
                         audioPlayer = new MediaPlayer();
 
                         audioPlayer.SetDataSource(fis.FD); //your file path
+                        fis.Close();
                         // A partial wake lock keeps playback going while the screen is off.
                         audioPlayer.SetWakeMode(Android.App.Application.Context, WakeLockFlags.Partial);
                         audioPlayer.Prepare();
@@ -223,7 +224,7 @@ namespace Calnonia.Droid
                     FileStream inputStream = File.OpenRead(path);
                     // Always writes the same "audio.mp3" in app storage, so each call replaces the
                     // previous copy.
-                    Stream outputStream = context.OpenFileOutput("audio.mp3", Android.Content.FileCreationMode.WorldReadable);
+                    Stream outputStream = context.OpenFileOutput("audio.mp3", Android.Content.FileCreationMode.Private);
                     byte[] buf = new byte[1024];
                     int len = buf.Length;
                     int read;
@@ -311,8 +312,10 @@ namespace Calnonia.Droid
             }
             catch (System.Exception e)
             {
-                // A failing entry ends the whole extraction; files already written stay on disk.
+                // A failing entry ends the whole extraction and is passed on to the caller; files
+                // already written stay on disk.
                 App.Write(e.Message);
+                throw;
             }
             finally
             {
@@ -356,11 +359,11 @@ namespace Calnonia.Droid
                         _svc.GetPublisherLanguages(true);
                     }
 
-                    App.Write(Core.Utility.DateDiff(DateTime.FromFileTimeUtc(lastUpdate), DateTime.Now, "mi").ToString());
+                    App.Write(Core.Utility.DateDiff(DateTime.FromFileTime(lastUpdate), DateTime.Now, "mi").ToString());
 
                     // Routes are fetched when none are stored or at least RouteListRefreshInterval
                     // minutes have passed since the last fetch.
-                    if (routes.Count() == 0 || Core.Utility.DateDiff(DateTime.FromFileTimeUtc(lastUpdate), DateTime.Now, "mi") >= ClientConstants.RouteListRefreshInterval)
+                    if (routes.Count() == 0 || Core.Utility.DateDiff(DateTime.FromFileTime(lastUpdate), DateTime.Now, "mi") >= ClientConstants.RouteListRefreshInterval)
                     {
                         _svc.GetRoutes(true);
 

@@ -256,8 +256,14 @@ namespace Calnonia.Droid
                                });
 		}
 		
+		/// <summary>
+		/// Call from a worker thread: the dialog is shown on the UI thread and this waits for the
+		/// answer.
+		/// </summary>
 		protected bool Prompt(string message){
 			var OK = false;
+			var answered = new System.Threading.ManualResetEventSlim();
+			RunOnUiThread(() =>  {
 			var builder = new AlertDialog.Builder(this, Resource.Style.ThemeHoloLightDialogNoActionBar);
 	        builder.SetTitle(Android.Resource.String.DialogAlertTitle);
 			builder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
@@ -266,9 +272,12 @@ namespace Calnonia.Droid
 			builder.SetPositiveButton(Resource.String.Yes, (sender, e) => { 
 				OK = true; 
 				App.Write(OK.ToString());
+				answered.Set();
 			});
-			builder.SetNegativeButton(Resource.String.No, (sender, e) => { OK = false; });
+			builder.SetNegativeButton(Resource.String.No, (sender, e) => { OK = false; answered.Set(); });
 			builder.Show();
+			});
+			answered.Wait();
 			
 			return OK;
 		}
@@ -361,14 +370,15 @@ namespace Calnonia.Droid
 		}
 		
 		/// <summary>
-		/// The drawer toggle gets first chance, so the home icon opens and closes the drawer.
+		/// The drawer toggle, where SetupDrawers made one, gets first chance, so the home icon opens
+		/// and closes the drawer.
 		/// </summary>
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
 			Intent activity = new Intent ();
 		    // Activate the navigation drawer toggle
 			
-		    if (_drawerToggle.OnOptionsItemSelected(item))
+		    if (_drawerToggle != null && _drawerToggle.OnOptionsItemSelected(item))
 		       return true;
 			
 

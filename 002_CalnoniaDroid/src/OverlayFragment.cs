@@ -43,7 +43,7 @@ namespace Calnonia.Droid
 			{
 				if(this._view != null)
 				{
-					Android.Webkit.WebView icon = this._view.FindViewById<Android.Webkit.WebView>(Resource.Id.btnClose);
+					Android.Widget.ImageButton icon = this._view.FindViewById<Android.Widget.ImageButton>(Resource.Id.btnClose);
 					return icon.Enabled;
 				}
 				return true;
@@ -53,8 +53,8 @@ namespace Calnonia.Droid
 			{
 				if(this._view != null)
 				{
-					Android.Webkit.WebView icon = this._view.FindViewById<Android.Webkit.WebView>(Resource.Id.btnClose);
-					icon.Enabled = true;
+					Android.Widget.ImageButton icon = this._view.FindViewById<Android.Widget.ImageButton>(Resource.Id.btnClose);
+					icon.Enabled = value;
 					icon.Visibility= value? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Invisible;
 				}
 			}

@@ -42,6 +42,10 @@ namespace Calnonia.Droid
 		{
 			base.OnCreate (bundle);
 			RequestWindowFeature(WindowFeatures.NoTitle);
+			SetContentView(Resource.Layout.Splash);
+			btnRegister = FindViewById<Button>(Resource.Id.btnRegister);
+			// Tapping Register starts the splash, and so the registration, again.
+			btnRegister.Click += (sender, e) => StartActivity(typeof(SplashActivity));
 		    
 			// Stored before any background work starts, because CalnoniaApp.AppContext is read
 			// later for resource lookups such as BaseScreen.GetTranslation.
@@ -70,8 +74,12 @@ namespace Calnonia.Droid
 			                                        	{
 			                                        		// This continuation runs on the UI thread captured
 			                                        		// above. It runs whether CalnoniaInit finished,
-			                                        		// returned early or threw, because t is never
-			                                        		// inspected.
+			                                        		// returned early or threw; the splash stays when
+			                                        		// the user declined to register, with the Register
+			                                        		// button shown.
+			                                        		if(btnRegister.Visibility == ViewStates.Visible){
+			                                        			return;
+			                                        		}
 			                                        		if(Utility.HomePageExists()){
 			                                        			StartActivity(typeof(Calnonia.Droid.UI.Screens.HomepageActivity));
 			                                        		}
@@ -119,7 +127,8 @@ namespace Calnonia.Droid
 				}
 				else {
 					ShowMessage(this.Resources.GetString(Resource.String.NeedsRegistration));
-					btnRegister.Visibility = ViewStates.Visible;
+					HideProgress();
+					RunOnUiThread(() => btnRegister.Visibility = ViewStates.Visible);
 					return;
 				}
 			}
@@ -180,8 +189,14 @@ namespace Calnonia.Droid
 			_progressDialog.Dismiss ();
 		}
 		
+		/// <summary>
+		/// Called from the CalnoniaInit worker: the dialog is shown on the UI thread and the worker
+		/// waits for the answer.
+		/// </summary>
 		protected bool Prompt(string message){
 			var OK = false;
+			var answered = new System.Threading.ManualResetEventSlim();
+			RunOnUiThread(() =>  {
 			var builder = new AlertDialog.Builder(this);
 	        builder.SetTitle(Android.Resource.String.DialogAlertTitle);
 			builder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
@@ -190,14 +205,19 @@ namespace Calnonia.Droid
 			builder.SetPositiveButton(Resource.String.Yes, (sender, e) => { 
 				OK = true; 
 				App.Write(OK.ToString());
+				answered.Set();
 			});
-			builder.SetNegativeButton(Resource.String.No, (sender, e) => { OK = false; });
+			builder.SetNegativeButton(Resource.String.No, (sender, e) => { OK = false; answered.Set(); });
 			builder.Show();
+			});
+			answered.Wait();
 			
 			return OK;
 		}
 		
 		protected void ShowMessage(string message){
+			// The dialog is built on the UI thread, as CalnoniaInit calls this from its worker.
+			RunOnUiThread(() =>  {
 			var builder = new AlertDialog.Builder(this);
 	        builder.SetTitle(Android.Resource.String.DialogAlertTitle);
 			builder.SetIcon(Android.Resource.Drawable.IcDialogAlert);
@@ -206,6 +226,7 @@ namespace Calnonia.Droid
 			builder.SetPositiveButton(Resource.String.Yes, (sender, e) => {  });
 			
 			builder.Show();
+			});
 		}
 		
 		public void ShowProgress(string TitleText)

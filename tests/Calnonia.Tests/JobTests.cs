@@ -66,13 +66,37 @@ namespace Calnonia.Tests
 			Assert.StartsWith("activity: Terms", Screen(phone));
 			var settings = SettingsManager.GetSettings();
 			Assert.True(settings.InstallId > 1);
-			Assert.Contains(PublisherServer.Kept("registrations.jsonl"), k => k["deviceId"] == settings.InstallGuid && k["id"] == InstallId);
+			Assert.Contains(PublisherServer.Kept("registrations.jsonl"), k => k["deviceId"] == settings.InstallGuid && k["id"] == InstallId && k["lat"] == "52.27" && k["lo"] == "-3.575");
 			Assert.Equal(new[] { "GBR", "CYM" }, DataManager.GetPublisherLanguages().OrderBy(l => l.sequence).Select(l => l.ISO3DigitCode));
 			Assert.Equal(new[] { 1, 2 }, DataManager.GetPublisherHomepages().Select(h => h.id).OrderBy(i => i));
 			var routes = RouteManager.GetRoutes("All", "GBR").ToList();
 			Assert.Equal(new[] { "1", "2", "3" }, routes.Select(r => r.id).OrderBy(i => i));
 			Assert.All(routes, r => Assert.True(File.Exists(r.ImagePath(false, false))));
 			Assert.StartsWith("activity: HomepageActivity", Screen(phone, "js termsAgreed 0"));
+		}
+
+		[Fact]
+		public void StartUp_AFailedRegistrationIsRetriedOrLeavesTheRegisterButton()
+		{
+			PublisherServer.Stop();
+			Calnonia.Device.Phone phone;
+			string s;
+			try
+			{
+				phone = Start();
+				Assert.Contains("dialog: Alert / RegRetry [yes: Yes] [no: No]", Screen(phone));
+				Assert.Contains("dialog: Alert / RegRetry [yes: Yes] [no: No]", Screen(phone, "dialog yes")); // tried again, failed again
+				s = Screen(phone, "dialog no");
+			}
+			finally { PublisherServer.Start(PublisherServer.Url); }
+			using (phone)
+			{
+				Assert.StartsWith("activity: SplashActivity", s);
+				Assert.Contains("btnRegister Button \"Register\"\n", s);
+				Assert.Contains("The app needs to register with the server before it can be used.", s);
+				Assert.StartsWith("activity: Terms", Screen(phone, "tap btnRegister"));
+				Assert.True(SettingsManager.GetSettings().InstallId > 1);
+			}
 		}
 
 		[Fact]
@@ -131,6 +155,9 @@ namespace Calnonia.Tests
 			Assert.True(s.IndexOf("| Cwmdeuddwr Hills Ride |") < s.IndexOf("| Elan Valley Cycle Trail |"));
 			Assert.True(s.IndexOf("| Elan Valley Cycle Trail |") < s.IndexOf("| Elan Valley Reservoir Walk |"));
 			Assert.Contains("[0] img:route3.png 250x250 | Cwmdeuddwr Hills Ride | Horse riding / 12km \\ 7.5m \\ 180 minutes / Difficulty:Hard / Download: 0MB | img:drawable/star1 | img:drawable/fogweather | img:drawable/refresh_icon", s);
+			// a route whose image is gone still gets its rating and weather
+			File.Delete(Directory.GetFiles(Android.OS.Environment.DataRoot, "route3.png", SearchOption.AllDirectories).Single());
+			Assert.Contains("[0] Cwmdeuddwr Hills Ride | Horse riding / 12km \\ 7.5m \\ 180 minutes / Difficulty:Hard / Download: 0MB | img:drawable/star1 | img:drawable/fogweather | img:drawable/refresh_icon", Screen(phone, "menu menu_trails"));
 
 			OtherData(data => Replace(Path.Combine(data, "routes.json"), "Elan Valley Cycle Trail", "Rhayader Cycle Trail"), () =>
 			{
@@ -382,6 +409,7 @@ namespace Calnonia.Tests
 				("menu menu_favourites", "HomeScreen"), ("menu menu_search", "SearchScreen"), ("menu menu_settings", "SettingsScreen"), ("menu menu_map", "MapTrailList") })
 				Assert.StartsWith("activity: " + screen + " ", Screen(phone, command));
 			Assert.Contains("(drawer open)", Screen(phone, "menu home"));
+			Assert.StartsWith("activity: HomeScreen ", Screen(phone, "start CalnoniaOverlay", "menu menu_trails")); // a screen with no drawer
 		}
 
 		[Fact]

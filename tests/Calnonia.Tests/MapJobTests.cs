@@ -29,6 +29,7 @@ namespace Calnonia.Tests
 			Assert.Contains("> audio started: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", s);
 			s = Screen(phone, "tap map_overlay_buttom_outer");
 			Assert.Contains("routeContent WebView page=file:///android_asset/www/WaypointDetail.html", s);
+			Assert.Contains("/files/audio.mp3\",'", s); // the chapter's audio, copied for the page
 			s = Screen(phone, "back", "js closeOverlay 0");
 			Assert.Null(Overlay(s));
 			Assert.Contains("> audio stopped: sdcard/Calnonia/routes/1/OEBPS/audio/chapter1.mp3", s);
@@ -42,12 +43,22 @@ namespace Calnonia.Tests
 			Assert.Contains("page=file:///android_asset/www/PromoDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
 
 			Assert.Contains("> brought to front: MapLeaflet", Screen(phone, "back", "drawer 1", "drawer 4"));
-			s = Screen(phone, "gps -3.592 52.2631", "wait 5200");
+			s = ScreenInDecimalCommaCulture(phone, "gps -3.592 52.2631", "wait 5200");
 			Assert.Contains("js: setUserPosition(-3.592, 52.2631, 'False');", s);
 			s = Screen(phone, "js closemapkey 0", "back", "js startTrail 1");
 			Assert.StartsWith("activity: MapLeaflet", s);
 			Assert.Contains("js: showWaypoints(", s);
 			Assert.DoesNotContain("mapkey();", s);
+
+			// a waypoint whose chapter is not stored still opens, and so does its detail
+			DeleteChapter("1");
+			Assert.StartsWith("Caban Coch Dam / Waypoint 2", Overlay(Screen(phone, "js waypointPopup 12")));
+			Assert.Contains("page=file:///android_asset/www/WaypointDetail.html", Screen(phone, "tap map_overlay_buttom_outer"));
+		}
+
+		static void DeleteChapter(string chapterId)
+		{
+			Calnonia.DL.CalnoniaDatabase.DeleteItem<Calnonia.BL.Chapter>(Calnonia.BL.Managers.ChapterManager.GetChapter(chapterId).DBID);
 		}
 
 		/// <summary>Walking away from waypoint 12 and back: the first arrival shows the waypoint, the second its
@@ -91,6 +102,8 @@ namespace Calnonia.Tests
 					Assert.Contains("> vibrate: 1000 ms", s);
 				}
 			}
+			DeleteChapter("1"); // waypoint 12's
+			Assert.StartsWith("Caban Coch Dam / Waypoint 2", Overlay(Screen(phone, "js closeOverlay 0", "beacon 100 1 -74")));
 		}
 
 		/// <summary>Walking up to waypoint 12 ("left") through the bands: more than AudioAlertDistance2 (30 m),
@@ -117,7 +130,7 @@ namespace Calnonia.Tests
 		public void AllTrailsMap_ShowsTheTrailsAndOpensTheChosenOne()
 		{
 			using var phone = TrailList("-3.585 52.2655");
-			string s = Screen(phone, "menu menu_map");
+			string s = ScreenInDecimalCommaCulture(phone, "menu menu_map");
 			string url = PublisherServer.Url + "/api/anon_routes/1/?as_points";
 			Assert.Contains("js: showTrailLocations('" + url + "');", s);
 			Assert.Contains("js: setUserPosition(-3.585, 52.2655);", s);
@@ -135,7 +148,7 @@ namespace Calnonia.Tests
 		public void MapScreen_HandsTheSelectedRouteToItsPageAndOpensOverlays()
 		{
 			using var phone = TrailList("-3.585 52.2655");
-			string s = Screen(phone, "item routeListView 0", "start MapScreen");
+			string s = ScreenInDecimalCommaCulture(phone, "item routeListView 0", "start MapScreen");
 			Assert.StartsWith("activity: MapScreen", s);
 			foreach (string call in new[] { "calnoniaMap.route({", "calnoniaMap.waypoints({", "calnoniaMap.features({", "calnoniaMap.promotions({", "calnoniaMap.addSelectors();",
 				"calnoniaMap.addRouteMarkers([-3.575, 52.27], [-3.599, 52.26], [-3.599, 52.26]);", "calnoniaMap.addPosition(-3.585, 52.2655, 'False');" })

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Calnonia.DL;
 using Calnonia.Device;
@@ -62,6 +63,15 @@ namespace Calnonia.Tests
 			var phone = TrailList(lonLat);
 			Assert.StartsWith("activity: MapLeaflet", Screen(phone, "item routeListView 0", "js startTrail 1"));
 			return phone;
+		}
+
+		/// <summary>Screen, with the app's threads in a culture whose decimal separator is a comma.</summary>
+		public static string ScreenInDecimalCommaCulture(Phone phone, params string[] commands)
+		{
+			var culture = CultureInfo.DefaultThreadCurrentCulture;
+			CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+			try { return Screen(phone, commands); }
+			finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
 		}
 
 		/// <summary>Carries out the commands, then gives the screen.</summary>

@@ -82,14 +82,14 @@ namespace Calnonia.Droid.Adapters
             //description
             string description = item.content_secondlang(App.SecondLanguageCode);
 
+            //remove html tags from description string
+            description = Regex.Replace(description, "<.*?>", " ");
+
             //shorten description
             if (description.Length > 100)
             {
                 description = description.Substring(0, 100) + "...";
             }
-
-            //remove html tags from description string
-            description = Regex.Replace(description, "<.*?>", " ");
 
             //chapter content
             content.SetText(description, TextView.BufferType.Normal);
@@ -97,11 +97,11 @@ namespace Calnonia.Droid.Adapters
              //setup the features image via the asset folder on local drive
             try
             {
-                // The same asset image is opened, decoded and scaled to 100x100 for every row; the
-                // stream is not closed.
+                // The same asset image is opened, decoded and scaled to 100x100 for every row.
                 Stream featureImage = context.Assets.Open("www/images/chapter.png");
                 Bitmap featurebmImg;
                 featurebmImg = BitmapFactory.DecodeStream(featureImage);
+                featureImage.Close();
                 featurebmImg = Bitmap.CreateScaledBitmap(featurebmImg, 100, 100, true);
                
                 chapterImage.SetImageBitmap(featurebmImg);

@@ -62,13 +62,11 @@ namespace Calnonia.Droid.Adapters
 			
 			//description
 			string plainDescription = item.feature_desc_secondlang(App.SecondLanguageCode);
-			// Cuts to 100 characters before tags are stripped, so a tag split by the cut survives;
-			// e.g. 98 characters of text plus "<b>x" becomes "...<b" plus "...".
+			// Each tag becomes a space rather than nothing so words on either side of a tag stay
+			// apart. Tags are stripped before the cut to 100 characters, so none is split.
+			plainDescription = Regex.Replace(plainDescription, "<.*?>", " ");
 			if(plainDescription.Length > 100)
 				plainDescription = plainDescription.Substring(0, 100) + "...";
-			// Each tag becomes a space rather than nothing so words on either side of a tag stay
-			// apart.
-			plainDescription = Regex.Replace(plainDescription, "<.*?>", " ");
 			description.SetText(plainDescription, TextView.BufferType.Normal);
 			
 			try 
@@ -78,14 +76,14 @@ namespace Calnonia.Droid.Adapters
 				string iconFile = Path.Combine(App.SelectedRoute.HomePath, Constants.ResourceFolder, item.feature_icon);
 				Bitmap bitmap = BitmapFactory.DecodeFile(iconFile);
 				// A missing or unreadable file makes DecodeFile return null, which
-				// CreateScaledBitmap rejects; the catch logs this and leaves the row without a new
-				// icon.
+				// CreateScaledBitmap rejects; the catch logs this and clears the row's icon.
 				bitmap = Bitmap.CreateScaledBitmap(bitmap, 100, 100, true);
 				event_icon.SetImageBitmap(bitmap);
 			}
 			catch(Exception ex)
 			{
 				App.Write("Cannot Load bitmap" + ex.Message);
+				event_icon.SetImageBitmap(null);
 			};
 			// Disposes only the managed wrappers found by FindViewById; the row view itself is
 			// returned and stays in use.

@@ -56,18 +56,17 @@ namespace Calnonia.Droid.Adapters
 			
 			//description
 			string plainDescription = item.commercial_feature_desc;
-			// Truncation runs before tag stripping, so a cut tag fragment can remain in the text
-			// shown.
+			// Tags are replaced by a space to keep neighbouring words separate, before the cut
+			// to 100 characters, so none is split.
+			plainDescription = Regex.Replace(plainDescription, "<.*?>", " ");
 			if(plainDescription.Length > 100)
 				plainDescription = plainDescription.Substring(0, 100) + "...";
-			// Tags are replaced by a space to keep neighbouring words separate.
-			plainDescription = Regex.Replace(plainDescription, "<.*?>", " ");
 			description.SetText(plainDescription, TextView.BufferType.Normal);
 			
 			try 
 			{
-				// Icons come from the selected route's resource folder; a failed load is caught
-				// and only logged.
+				// Icons come from the selected route's resource folder; a failed load is caught,
+				// logged and leaves the row without an icon.
 				string iconFile = Path.Combine(App.SelectedRoute.HomePath, Constants.ResourceFolder, item.feature_icon);
 				Bitmap bitmap = BitmapFactory.DecodeFile(iconFile);
 				bitmap = Bitmap.CreateScaledBitmap(bitmap, 100, 100, true);
@@ -76,6 +75,7 @@ namespace Calnonia.Droid.Adapters
 			catch(Exception ex)
 			{
 				App.Write("Cannot Load bitmap" + ex.Message);
+				icon.SetImageBitmap(null);
 			};
 			
 			// Releases the managed wrappers only; the returned row stays alive in the list.

@@ -101,9 +101,12 @@ namespace Calnonia.Droid.Adapters
 
             Bitmap weatherbmImg;
             weatherbmImg = BitmapFactory.DecodeFile(item.ImagePath(false, false));
-            // The route image is always scaled to 250x250; if the file cannot be decoded the
-            // scaling throws and the rest of the row is skipped.
-            weatherbmImg = Bitmap.CreateScaledBitmap(weatherbmImg, 250, 250, true);
+            // The route image is scaled to 250x250; one that cannot be decoded leaves the row
+            // without an image.
+            if (weatherbmImg != null)
+            {
+                weatherbmImg = Bitmap.CreateScaledBitmap(weatherbmImg, 250, 250, true);
+            }
 
             routeImage.SetImageBitmap(weatherbmImg);
 

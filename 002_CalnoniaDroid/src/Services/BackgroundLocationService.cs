@@ -222,8 +222,10 @@ namespace Calnonia.Droid.Services
                         Android.Content.Res.AssetFileDescriptor descriptor =
                                         this.Assets.OpenFd(Path.Combine("mp3", Calnonia.Core.Utility.GetISORegionCode(), audioFile));
 
+                        if (_player != null) _player.Release();
                         _player = new Android.Media.MediaPlayer();
                         _player.SetDataSource(descriptor.FileDescriptor, descriptor.StartOffset, descriptor.Length);
+                        descriptor.Close();
                         _player.Prepare();
                         _player.Start();
                         // Sleeping while holding the lock makes the next event wait rather than

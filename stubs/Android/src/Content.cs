@@ -29,6 +29,8 @@ namespace Android.Content
 
 		public virtual Stream OpenFileOutput(string name, FileCreationMode mode)
 		{
+			// As on Android 7 and later.
+			if (mode == FileCreationMode.WorldReadable) throw new System.Security.SecurityException("MODE_WORLD_READABLE no longer supported");
 			return new FileStream(Path.Combine(FilesDir, name), FileMode.Create);
 		}
 
@@ -40,7 +42,7 @@ namespace Android.Content
 		public Context BaseContext { get { return Os.App; } }
 	}
 
-	public enum FileCreationMode { WorldReadable = 1 }
+	public enum FileCreationMode { Private = 0, WorldReadable = 1 }
 
 	[Flags]
 	public enum ActivityFlags

@@ -289,5 +289,7 @@ namespace Android.Media
 			Stop();
 			source = null;
 		}
+
+		public void Release() { Reset(); }
 	}
 }

@@ -108,7 +108,11 @@ namespace Android.Host
 			{
 				ThreadPool.GetMaxThreads(out int max, out _);
 				ThreadPool.GetAvailableThreads(out int free, out _);
-				return busy == 0 && work == 0 && ThreadPool.PendingWorkItemCount == 0 && max - free <= poolBase;
+				// A question on screen (a dialog with a No button) waits for the user, as may the app's
+				// work behind it.
+				bool asking;
+				lock (Dialogs) asking = Dialogs.Any(d => d is AlertDialog a && a.No != null);
+				return busy == 0 && work == 0 && (asking || ThreadPool.PendingWorkItemCount == 0 && max - free <= poolBase);
 			}
 		}
 

@@ -48,6 +48,7 @@ namespace Java.IO
 		}
 
 		public FileDescriptor FD { get; }
+		public void Close() { }
 	}
 }
 

@@ -329,5 +329,6 @@ namespace Android.Content.Res
 		public Java.IO.FileDescriptor FileDescriptor { get; internal set; }
 		public long StartOffset { get; internal set; }
 		public long Length { get; internal set; }
+		public void Close() { }
 	}
 }

@@ -40,32 +40,36 @@ namespace Calnonia.Droid.UI.Controls
 		}
 		
 		/// <summary>
-		/// Builder.Show does not block, so this returns before any button is pressed and bResult is
-		/// still false; the lambdas change it only after return.
+		/// Call from a worker thread: the dialog is shown on the UI thread and this waits for the
+		/// button pressed.
 		/// </summary>
 		public static bool Show(Context context, string messageBoxText, string caption, MessageBoxButton buttonType)
 		{
+			bool bResult = false;
+			var answered = new System.Threading.ManualResetEventSlim();
+			((Activity)context).RunOnUiThread(() => {
 			AlertDialog.Builder builder = new AlertDialog.Builder (context);
 			builder.SetTitle(caption);
 			builder.SetMessage(messageBoxText);
-			bool bResult = false;
 			
 			switch(buttonType)
 			{
 				case MessageBoxButton.OK:
-					builder.SetPositiveButton(MessageBoxButtonText.Ok.ToString(), (sender, e) => { bResult = true; });
+					builder.SetPositiveButton(MessageBoxButtonText.Ok.ToString(), (sender, e) => { bResult = true; answered.Set(); });
 					break;
 				case MessageBoxButton.OKCancel:
-					builder.SetPositiveButton(MessageBoxButtonText.Ok.ToString(), (sender, e) => { bResult = true; });
-					builder.SetNegativeButton(MessageBoxButtonText.Cancel.ToString(), (sender, e) => { bResult = false; });
+					builder.SetPositiveButton(MessageBoxButtonText.Ok.ToString(), (sender, e) => { bResult = true; answered.Set(); });
+					builder.SetNegativeButton(MessageBoxButtonText.Cancel.ToString(), (sender, e) => { bResult = false; answered.Set(); });
 					break;
 				case MessageBoxButton.YesNo:
-					builder.SetPositiveButton(MessageBoxButtonText.Yes.ToString(), (sender, e) => { bResult = true; });
-					builder.SetNegativeButton(MessageBoxButtonText.No.ToString(), (sender, e) => { bResult = false; }    );
+					builder.SetPositiveButton(MessageBoxButtonText.Yes.ToString(), (sender, e) => { bResult = true; answered.Set(); });
+					builder.SetNegativeButton(MessageBoxButtonText.No.ToString(), (sender, e) => { bResult = false; answered.Set(); }    );
 					break;
 			}
 			
 			builder.Show ();
+			});
+			answered.Wait();
 			return bResult;
 		}
 		

@@ -36,7 +36,7 @@ namespace Calnonia.Droid.UI.Screens
 		{
 			base.OnCreate (bundle);
 			SetContentView (Resource.Layout.MapOverlay);
-			Android.Webkit.WebView icon = this.FindViewById<Android.Webkit.WebView>(Resource.Id.btnClose);
+			Android.Widget.ImageButton icon = this.FindViewById<Android.Widget.ImageButton>(Resource.Id.btnClose);
 			
 			icon.Click+= new EventHandler(closeClick);
 		}
@@ -65,16 +65,14 @@ namespace Calnonia.Droid.UI.Screens
 		{
 			get
 			{
-				Android.Webkit.WebView icon = this.FindViewById<Android.Webkit.WebView>(Resource.Id.btnClose);
+				Android.Widget.ImageButton icon = this.FindViewById<Android.Widget.ImageButton>(Resource.Id.btnClose);
 				return icon.Enabled;
 			}
 			
 			set
 			{
-				Android.Webkit.WebView icon = this.FindViewById<Android.Webkit.WebView>(Resource.Id.btnClose);
-				// The close control is always enabled; only its visibility follows the value, so
-				// the getter always returns true once set.
-				icon.Enabled = true;
+				Android.Widget.ImageButton icon = this.FindViewById<Android.Widget.ImageButton>(Resource.Id.btnClose);
+				icon.Enabled = value;
 				icon.Visibility= value? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Invisible;
 			}
 		}

@@ -198,7 +198,7 @@ namespace Calnonia.Droid.UI.Screens
 								currentWaypoint.properties.content = wpChapter.content;
 							}
 							
-							if(wpChapter.question != null)
+							if(wpChapter != null && wpChapter.question != null)
 							{
 								int questionID = int.Parse(wpChapter.question);
 								question = QuizQuestionManager.GetQuizQuestion(questionID);
@@ -269,9 +269,8 @@ namespace Calnonia.Droid.UI.Screens
 				if (System.IO.File.Exists(path))
 				{
 					var file_from = System.IO.File.OpenRead(path);
-					// One fixed name, so each call overwrites the previous copy; WorldReadable
-					// lets another process read it.
-					var file_to = context.OpenFileOutput("audio.mp3", FileCreationMode.WorldReadable);
+					// One fixed name, so each call overwrites the previous copy.
+					var file_to = context.OpenFileOutput("audio.mp3", FileCreationMode.Private);
 					byte[] bytes = new byte[1024];
 					int length = bytes.Length;
 					int num;

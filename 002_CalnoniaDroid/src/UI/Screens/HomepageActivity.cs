@@ -87,6 +87,8 @@ namespace Calnonia.Droid.UI.Screens
 		{
 			if (!pageLoaded)
 			{
+				// Set before the position lookup so any later PageLoaded event is skipped.
+				pageLoaded = true;
 				ShowProgress(this.Resources.GetString(Resource.String.LoadingMessage));
 				// Accuracy is 500 and the timeout is 5000 ms. A fault, a cancel or no location
 				// service all populate with 0, 0.
@@ -118,9 +120,6 @@ namespace Calnonia.Droid.UI.Screens
 
 		private void Populate(double lng, double lat)
 		{
-			// Set before the lookup so any later PageLoaded event is skipped.
-			pageLoaded = true;
-
 			var homePage = PublisherHomepageManager.GetNearestHomepage(lng, lat);
 
 			HideProgress();

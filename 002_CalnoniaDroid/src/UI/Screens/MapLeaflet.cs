@@ -21,6 +21,7 @@ using Xamarin;
 using Android.Graphics;
 using Java.IO;
 using Calnonia.Core;
+using System.Globalization;
 
 namespace Calnonia.Droid.UI.Screens
 {
@@ -281,13 +282,13 @@ namespace Calnonia.Droid.UI.Screens
 				{
 					// Longitude is passed before latitude, with the tracking flag sent as the
 					// string "True" or "False".
-					_map.LoadUrl("javascript:setUserPosition(" + LocationManager.Lon.ToString() + ", " + LocationManager.Lat.ToString() + ", '" + TrackPosition.ToString() + "');");
+					_map.LoadUrl("javascript:setUserPosition(" + LocationManager.Lon.ToString(CultureInfo.InvariantCulture) + ", " + LocationManager.Lat.ToString(CultureInfo.InvariantCulture) + ", '" + TrackPosition.ToString() + "');");
 				});
 			}
 			catch {}
 			try{
 				// record geolocation information 
-				App.GeoArray.Add(App.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString()  + ", " + LocationManager.Lat.ToString());
+				App.GeoArray.Add(App.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString(CultureInfo.InvariantCulture)  + ", " + LocationManager.Lat.ToString(CultureInfo.InvariantCulture));
 			}
 			catch (Exception e)
 			{
@@ -355,6 +356,7 @@ namespace Calnonia.Droid.UI.Screens
 			} 
 			catch {
 				App.Write("In here");
+				MapOverlay.setActive(false);
 			}
 				});
 				}
@@ -417,7 +419,7 @@ namespace Calnonia.Droid.UI.Screens
 				}
                 timer.Change(0, 5000);
 				// check if our setting are correct
-				Calnonia.BL.Settings sets = Calnonia.BL.Managers.SettingsManager.GetSettings();
+				sets = Calnonia.BL.Managers.SettingsManager.GetSettings();
 				if (sets.TrackMyPosition == 1)
 				{
 					TrackPosition = true;
@@ -442,6 +444,8 @@ namespace Calnonia.Droid.UI.Screens
 					{
 						NearbyBeacon (b,true);
 					}
+					// Shown once: later resumes do not open it again.
+					_major = _minor = 0;
 					}
 				// Runs whenever the map is loaded, including when a locator already existed.
 				CalnoniaApp.Locator.Start();					// make sure we star our geotracking 				
@@ -543,7 +547,7 @@ namespace Calnonia.Droid.UI.Screens
 							strContent = c.content_secondlang(App.SecondLanguageCode);
 						}
 					// play the chapter audio
-						CalnoniaApp.playAudio(c.id,"chapter",false);
+						if (c != null) CalnoniaApp.playAudio(c.id,"chapter",false);
 					}
 					// Body text is cut to 100 characters and the HTML built below always ends in
 					// an ellipsis.
@@ -739,7 +743,7 @@ namespace Calnonia.Droid.UI.Screens
 							strContent = c.content_secondlang(App.SecondLanguageCode);
 						}
 					// play the chapter audio
-						CalnoniaApp.playAudio(c.id,"chapter",false);
+						if (c != null) CalnoniaApp.playAudio(c.id,"chapter",false);
 					}
 					if (strContent.Length>100)
 					{

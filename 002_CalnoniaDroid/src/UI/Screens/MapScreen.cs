@@ -9,6 +9,7 @@ using Android.Widget;
 using System.Threading;
 using Android.Util;
 using System.Linq;
+using System.Globalization;
 using Calnonia.Droid;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
@@ -93,6 +94,7 @@ namespace Calnonia.Droid.UI.Screens
                 // instead of leaving a half-built map.
                 StartActivity(typeof(HomeScreen));
                 OverridePendingTransition(0, Resource.Animation.abc_slide_out_bottom);	
+                Finish();
             }
         }
 
@@ -185,7 +187,7 @@ namespace Calnonia.Droid.UI.Screens
                  {
                      // TrackPosition is passed as the string 'True' or 'False', which is the form
                      // bool.ToString gives.
-                     this._map.LoadUrl("javascript:calnoniaMap.addPosition(" + LocationManager.Lon.ToString() + ", " + LocationManager.Lat.ToString() + ", '" + this.TrackPosition.ToString() + "');");
+                     this._map.LoadUrl("javascript:calnoniaMap.addPosition(" + LocationManager.Lon.ToString(CultureInfo.InvariantCulture) + ", " + LocationManager.Lat.ToString(CultureInfo.InvariantCulture) + ", '" + this.TrackPosition.ToString() + "');");
                  });
             }
             catch (System.Exception)
@@ -196,7 +198,7 @@ namespace Calnonia.Droid.UI.Screens
             {
                 // Each entry is "routeId, lon, lat" as text; a failure here is logged and does not
                 // stop the timer.
-                App.GeoArray.Add(App.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString() + ", " + LocationManager.Lat.ToString());
+                App.GeoArray.Add(App.SelectedRoute.id.ToString() + ", " + LocationManager.Lon.ToString(CultureInfo.InvariantCulture) + ", " + LocationManager.Lat.ToString(CultureInfo.InvariantCulture));
             }
             catch (System.Exception ex)
             {
@@ -431,7 +433,7 @@ namespace Calnonia.Droid.UI.Screens
             {
                 this.RunOnUiThread(() =>
                     {
-                        this._map.LoadUrl("javascript:calnoniaMap.addPosition(" + ((LocationUpdatedEventArgs)e).Lon.ToString() + ", " + ((LocationUpdatedEventArgs)e).Lat.ToString() + ", '" + this.TrackPosition.ToString() + "');");
+                        this._map.LoadUrl("javascript:calnoniaMap.addPosition(" + ((LocationUpdatedEventArgs)e).Lon.ToString(CultureInfo.InvariantCulture) + ", " + ((LocationUpdatedEventArgs)e).Lat.ToString(CultureInfo.InvariantCulture) + ", '" + this.TrackPosition.ToString() + "');");
                     });
             }
             catch

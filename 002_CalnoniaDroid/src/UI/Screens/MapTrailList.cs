@@ -2,6 +2,7 @@ using System.Threading;
 using System;
 using System.Drawing;
 using System.Text;
+using System.Globalization;
 using System.IO;
 using Calnonia.BL;
 using Calnonia.BL.Managers;
@@ -51,7 +52,6 @@ namespace Calnonia.Droid.UI.Screens
 			try{ 
 				jsCallback = new JStoCS(this);
 
-				base.OnCreate(bundle);
 				SetContentView (Resource.Layout.MapTrailList);
 				SetupDrawers(bundle, 1);
 				_map = FindViewById<WebView> (Resource.Id.mapmapcontainer);
@@ -111,7 +111,7 @@ namespace Calnonia.Droid.UI.Screens
 				//hack because the callback is not raised on the ui thread.
 				RunOnUiThread (() => {		
 					// The argument order is longitude first, then latitude.
-					_map.LoadUrl ("javascript:setUserPosition(" + LocationManager.Lon.ToString () + ", " + LocationManager.Lat .ToString() + ");");
+					_map.LoadUrl ("javascript:setUserPosition(" + LocationManager.Lon.ToString (CultureInfo.InvariantCulture) + ", " + LocationManager.Lat .ToString(CultureInfo.InvariantCulture) + ");");
 				});
 			}
 			catch (System.Exception e) {
