@@ -441,7 +441,7 @@ namespace Calnonia
 
 			public static IEnumerable<PublisherHomepage> GetPublisherHomepages()
 			{
-				return CalnoniaDatabase.GetItems<PublisherHomepage>().Select(lang => lang);
+				return CalnoniaDatabase.GetItems<PublisherHomepage>().Select(homepage => homepage);
 			}
 
 			public static int ClearPublisherHomepages()

@@ -15,8 +15,7 @@ namespace Calnonia
 
 			public static string ToJSON (object source)
 			{
-				string result = JsonConvert.SerializeObject(source);
-				return result;
+				return JsonConvert.SerializeObject(source);
 			}
 
 			public static T GetTable<T> (string sourceFile)
@@ -26,8 +25,7 @@ namespace Calnonia
 					// default(T), which is null for reference types.
 					lock (locker)
 					{
-						string temp = File.ReadAllText (sourceFile);
-						return JsonConvert.DeserializeObject<T> (temp);
+						return JsonConvert.DeserializeObject<T> (File.ReadAllText (sourceFile));
 					}
 				} else {
 					return default(T);

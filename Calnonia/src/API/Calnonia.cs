@@ -195,7 +195,7 @@ namespace Calnonia.API
 		/// </summary>
 		public int Register(string installID,string devType,string manuf,float lat,float lon,out string installGuid)
 		{
-			int success = 0;
+			int deviceId = 0;
 			installGuid = string.Empty;
 			var client = new RestClient(this.APIUrl);
 			client.Authenticator = new HttpBasicAuthenticator(this.APIUsername, this.APIPassword);
@@ -203,7 +203,7 @@ namespace Calnonia.API
 
 			// The register route is formatted with the publisher id as its only placeholder.
 			var request = new RestRequest(string.Format(this.APIRegsiter, this.APIPublisherId.ToString()), RestSharp.Method.POST);
-			request.AddParameter ("deviceId", installID.ToString());
+			request.AddParameter ("deviceId", installID);
 			request.AddParameter ("deviceType", devType);
 			request.AddParameter ("manufacturer", manuf);
 			request.AddParameter("lat",lat.ToString(CultureInfo.InvariantCulture));
@@ -212,19 +212,19 @@ namespace Calnonia.API
 
 			App.Write ("POSTING REST");
 			try {
-				RestResponse resp = (RestResponse)client.Execute (request);
+				var resp = client.Execute (request);
 				var contentString = resp.Content;
 
 				// Throws if the body is empty or not JSON, or if "id" is missing, and the catch
 				// turns all of these into the error value.
 				var jsonvalue = JsonValue.Parse(contentString);
-				success = (int)jsonvalue ["id"];
+				deviceId = (int)jsonvalue ["id"];
 			} catch (Exception e) {
-				success = 0; // error
+				deviceId = 0; // error
 				App.Write ("REST Exception " + e.Message);
 			}
 			App.Write ("POST Complete");
-			return success;
+			return deviceId;
 		}
 
 		/// <summary>
@@ -636,12 +636,12 @@ namespace Calnonia.API
 			request.Timeout = Constants.APITimeout;
 			App.Write ("GETTING REST");
 			try {
-				RestResponse resp = (RestResponse)client.Execute (request);
+				var resp = client.Execute (request);
 				var contentString = resp.Content;
 
 				// Parsing fails on an empty or non-JSON body. The exception is only logged, and
 				// stored areas are kept.
-				Newtonsoft.Json.Linq.JObject geoJSON = Newtonsoft.Json.Linq.JObject.Parse (contentString.ToString ());
+				Newtonsoft.Json.Linq.JObject geoJSON = Newtonsoft.Json.Linq.JObject.Parse (contentString);
 
 				Newtonsoft.Json.Linq.JToken features = geoJSON.SelectToken ("features");
 

@@ -460,8 +460,7 @@ namespace Calnonia.BL
         {
             // Keeps one entry per feature, in order. A feature without properties adds a null
             // entry rather than being skipped.
-            var promos = features.Select(feature => feature.properties).ToList();
-            return promos;
+            return features.Select(feature => feature.properties).ToList();
         }
     }
 }

@@ -521,14 +521,14 @@ namespace Calnonia.BL
         try
         {
             // The stored coordinates use a dot, whatever the device culture.
-            double dlat1 = this.ToRad(lat - double.Parse(start_pt_lat, CultureInfo.InvariantCulture)); //distance between latitudes
-            double dlon1 = this.ToRad(lng - double.Parse(start_pt_lng, CultureInfo.InvariantCulture)); //distance between longitudes
-            double a11, a12;
-            a11 = Math.Pow(Math.Sin(dlat1 / 2), 2) + Math.Cos(this.ToRad(double.Parse(start_pt_lat, CultureInfo.InvariantCulture))) * Math.Cos(this.ToRad(lat)) * Math.Pow(Math.Sin(dlon1 / 2), 2);
+            double dlat = this.ToRad(lat - double.Parse(start_pt_lat, CultureInfo.InvariantCulture)); //distance between latitudes
+            double dlon = this.ToRad(lng - double.Parse(start_pt_lng, CultureInfo.InvariantCulture)); //distance between longitudes
+            double a, c;
+            a = Math.Pow(Math.Sin(dlat / 2), 2) + Math.Cos(this.ToRad(double.Parse(start_pt_lat, CultureInfo.InvariantCulture))) * Math.Cos(this.ToRad(lat)) * Math.Pow(Math.Sin(dlon / 2), 2);
             // c = 2·atan2(√a, √(1−a)) gives the central angle in radians. For example, points 1°
             // of latitude apart give about 111.2 km.
-            a12 = 2 * Math.Atan2(Math.Sqrt(a11), Math.Sqrt(1 - a11));
-            dist = 6371 * a12; // 6371 == earth's radius in km;
+            c = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
+            dist = 6371 * c; // 6371 == earth's radius in km;
         }
         catch
         {
@@ -591,8 +591,7 @@ namespace Calnonia.BL
 
         public IEnumerable<Chapter> GetChapters()
         {
-            var _xCh = DataManager.GetChaptersForRoute(this.id);
-            return _xCh;
+            return DataManager.GetChaptersForRoute(this.id);
         }
 
         /// <summary>
@@ -616,8 +615,6 @@ namespace Calnonia.BL
                     _new = r.published != this.published;
                 if (_new)
                     this.UpdatedRoute = r;
-                r = null;
-                api = null;
             }
             catch (Exception ex)
             {
@@ -639,8 +636,6 @@ namespace Calnonia.BL
                 Routes r = _rts.Where(rt => rt.id == this.id).FirstOrDefault();
                 if (r != null)
                     this.published = r.published;
-                r = null;
-                api = null;
             }
             catch (Exception ex)
             {

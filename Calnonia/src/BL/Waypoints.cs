@@ -24,8 +24,7 @@ namespace Calnonia.BL
         public List<WPProperties> GetAllProperties()
         {
             // Keeps one entry per feature, in order, with nulls where a feature has no properties.
-            var allProperties = features.Select(feature => feature.properties).ToList();
-            return allProperties;
+            return features.Select(feature => feature.properties).ToList();
         }
     }
 }

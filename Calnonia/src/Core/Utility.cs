@@ -68,7 +68,7 @@ namespace Calnonia.Core
                 case "week":
                 case "wk":
                 case "ww":
-                    lngDateDiffValue = (long)((double)ts.TotalDays / 7);
+                    lngDateDiffValue = (long)(ts.TotalDays / 7);
                     break;
                 case "hour":
                 case "hh":
@@ -222,8 +222,7 @@ namespace Calnonia.Core
             // Throws UriFormatException for relative or malformed URLs; query strings are excluded
             // from the returned name.
             System.Uri uri = new System.Uri(URL);
-            String filename = Path.GetFileName(uri.LocalPath);
-            return filename;
+            return Path.GetFileName(uri.LocalPath);
         }
 
         /// <summary>

@@ -78,28 +78,24 @@ namespace Calnonia.BL.Managers
             // between calls.
             var wrapper = new API.Calnonia();
             wrapper.RateRoute(route_id, email, comments, duration, rating, installid);
-            wrapper = null;
         }
 
         public static void AnalyticsTrailDownloaded(string route_id, string device_id)
         {
             var wrapper = new API.Calnonia();
             wrapper.AnalyticsTrailDownloaded(route_id, device_id);
-            wrapper = null;
         }
 
         public static void AnalyticsSocial(string route_id, string device_id, int social_type)
         {
             var wrapper = new API.Calnonia();
             wrapper.AnalyticsSocial(route_id, device_id, social_type);
-            wrapper = null;
         }
 
         public static void AnalyticsGPSUpload(string device_id, System.Collections.Generic.List<string> GeoArray)
         {
             var wrapper = new API.Calnonia();
             wrapper.AnalyticsTrailGPSUpload(device_id, GeoArray);
-            wrapper = null;
         }
 
         /// <summary>
