@@ -108,13 +108,13 @@ namespace Calnonia.Droid.UI.Screens
 		}
 		
 		/// <summary>
-		/// The event is raised with an InfoRequestedEventRags carrying the overlay type and item.
+		/// The event is raised with an InfoRequestedEventArgs carrying the overlay type and item.
 		/// </summary>
 		void overlayClick (object sender, EventArgs e)
 		{
 			if(this.OnInfoClicked != null)
 			{
-				InfoRequestedEventRags args = new InfoRequestedEventRags(this.OverlayType, this.OverlayItem);
+				InfoRequestedEventArgs args = new InfoRequestedEventArgs(this.OverlayType, this.OverlayItem);
 				this.OnInfoClicked(this, args);
 			}
 		}

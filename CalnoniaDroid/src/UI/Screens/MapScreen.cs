@@ -46,7 +46,7 @@ namespace Calnonia.Droid.UI.Screens
         /// each location update.
         /// </summary>
         private Timer timer;
-        private InfoRequestedEventRags _segueData;
+        private InfoRequestedEventArgs _segueData;
         private bool MapLoaded { get; set; }
         private bool TrackPosition { get; set; }
 

@@ -6,9 +6,9 @@ namespace Calnonia.Droid
 	/// <summary>
 	/// Raised when an overlay's info is tapped: the kind of item shown and the item itself.
 	/// </summary>
-	public class InfoRequestedEventRags : EventArgs
+	public class InfoRequestedEventArgs : EventArgs
 	{
-		public InfoRequestedEventRags(ItemTypes overlayType, object overlayItem)
+		public InfoRequestedEventArgs(ItemTypes overlayType, object overlayItem)
 		{
 			OverlayType = overlayType;
 			OverlayItem = overlayItem;
