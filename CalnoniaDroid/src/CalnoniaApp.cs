@@ -81,12 +81,12 @@ namespace Calnonia.Droid
             // in one dimension.
             if (height > reqHeight || width > reqWidth)
             {
-                int halfheight = Convert.ToInt32(System.Math.Round((float)(height) / (float)(reqHeight)));
-                int halfweight = Convert.ToInt32(System.Math.Round((float)(width) / (float)(reqWidth)));
+                int heightRatio = Convert.ToInt32(System.Math.Round((float)(height) / (float)(reqHeight)));
+                int widthRatio = Convert.ToInt32(System.Math.Round((float)(width) / (float)(reqWidth)));
 
                 //use the smaller to get the best resolution
 
-                inSampleSize = halfheight < halfweight ? halfheight : halfweight;
+                inSampleSize = heightRatio < widthRatio ? heightRatio : widthRatio;
             }
 
             return inSampleSize;
@@ -372,17 +372,11 @@ namespace Calnonia.Droid
                         editor.PutLong("lastupdate", DateTime.Now.ToFileTimeUtc());
                         editor.Commit();
                     }
-
-                    _svc = null;
                 }
             }
             catch
             {
                 //do nothing
-            }
-            finally
-            {
-                _svc = null;
             }
         }
 

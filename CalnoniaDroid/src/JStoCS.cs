@@ -34,9 +34,8 @@ namespace Calnonia.Droid
 			// the UI thread.
 			if(this.OnEventReceived != null)
 			{
-				// Both arguments are converted through Java.Lang.Object.ToString, so a null from
-				// script throws here.
-				JSEventReceivedArgs args = new JSEventReceivedArgs(((global::Java.Lang.Object)eventName).ToString(), ((global::Java.Lang.Object)id).ToString());
+				// Both arguments are converted with ToString, so a null from script throws here.
+				JSEventReceivedArgs args = new JSEventReceivedArgs(eventName.ToString(), id.ToString());
 				OnEventReceived(null, args);
 			}
 		}

@@ -65,8 +65,7 @@ namespace Calnonia.Droid
         /// </summary>
         static public string jsonOut()
         {
-            LanguageStrings languageString = new LanguageStrings();
-            return JsonConvert.SerializeObject(languageString);
+            return JsonConvert.SerializeObject(new LanguageStrings());
         }
         
     }

@@ -91,27 +91,27 @@ namespace Calnonia.Droid
 				   detailIntent.AddFlags (ActivityFlags.ClearTop);
 				   switch(OverlayType.ToString()){
 				   case "Feature":
-					   detailIntent.PutExtra("id", this.FeatureId.ToString());
+					   detailIntent.PutExtra("id", this.FeatureId);
 					   detailIntent.PutExtra("type", "mapfeature");
 					   detailIntent.AddFlags (ActivityFlags.ClearTop);
 					   StartActivity(detailIntent);
 					   break;
 				   case "Chapter":
-					   detailIntent.PutExtra("id", this.FeatureId.ToString());
+					   detailIntent.PutExtra("id", this.FeatureId);
 					   detailIntent.PutExtra("type", "mapchapter");
 					   detailIntent.AddFlags (ActivityFlags.ClearTop);
 					   StartActivity(detailIntent);
 					   this.Activity.OverridePendingTransition(0, Resource.Animation.slideout_left);
 					   break;
 				   case "Waypoint":
-					   detailIntent.PutExtra("id", this.FeatureId.ToString());
+					   detailIntent.PutExtra("id", this.FeatureId);
 					   detailIntent.PutExtra("type", "waypoint");
 					   detailIntent.AddFlags (ActivityFlags.ClearTop);
 					   StartActivity(detailIntent);
 					   this.Activity.OverridePendingTransition(0, Resource.Animation.slideout_left);
 					   break;
 				   case "Promotion":
-					   detailIntent.PutExtra("id", this.FeatureId.ToString());
+					   detailIntent.PutExtra("id", this.FeatureId);
 					   detailIntent.PutExtra("type", "mappromo");
 					   detailIntent.AddFlags (ActivityFlags.ClearTop);
 					   StartActivity(detailIntent);
@@ -123,7 +123,7 @@ namespace Calnonia.Droid
 				        Intent intent = new Intent(this.Activity, typeof(HomeScreen));   
 				        intent.AddFlags (ActivityFlags.ClearTop);
 					   intent.AddFlags(ActivityFlags.NewTask);
-				        intent.PutExtra ("selectedRouteId", FeatureId.ToString ());
+				        intent.PutExtra ("selectedRouteId", FeatureId);
 				        StartActivity (intent);
 				        this.Activity.OverridePendingTransition (0, Resource.Animation.slideout_left);
 				   break;

@@ -35,7 +35,7 @@ namespace Calnonia.Droid.Adapters
 
 			for (int n = 0; n < drawitems.Length; n++) {
 				var item = new DrawItem ();
-				item.title = drawitems [n].ToString ();
+				item.title = drawitems [n];
 				_drawItems.Add (item);
 			}
 		}
@@ -61,13 +61,11 @@ namespace Calnonia.Droid.Adapters
 		{
 			var item = _drawItems [position];
 
-			// Reuses convertView when the list recycles a row. The root of Draw_Item must be a
-			// LinearLayout for the cast below.
+			// Reuses convertView when the list recycles a row.
 			var view = (convertView != null) ? convertView : context.LayoutInflater.Inflate(Resource.Layout.Draw_Item, parent, false);
 
-			var view1 = view as LinearLayout;
-			TextView drawTextview=	view1.FindViewById<TextView>(Resource.Id.drawText);
-			ImageView drawImageView= view1.FindViewById<ImageView> (Resource.Id.drawImage);	
+			TextView drawTextview=	view.FindViewById<TextView>(Resource.Id.drawText);
+			ImageView drawImageView= view.FindViewById<ImageView> (Resource.Id.drawImage);	
 
 			drawTextview.Text = item.title;
 			 

@@ -53,12 +53,12 @@ namespace Calnonia.Droid.Adapters
 			// Reuses the recycled row when Android supplies one; the ListItem layout must have a
 			// LinearLayout root or the cast yields null.
 			LinearLayout view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ListItem, parent, false)) as LinearLayout;
-			TextView data_type = view.FindViewById<TextView>(Resource.Id.tvName);
-			ImageView event_icon = view.FindViewById<ImageView>(Resource.Id.ivIcon);
+			TextView name = view.FindViewById<TextView>(Resource.Id.tvName);
+			ImageView icon = view.FindViewById<ImageView>(Resource.Id.ivIcon);
 			TextView description = view.FindViewById <TextView>(Resource.Id.tvDesc);
 			
 			//name
-			data_type.SetText(item.feature_name_secondlang(App.SecondLanguageCode), TextView.BufferType.Normal);
+			name.SetText(item.feature_name_secondlang(App.SecondLanguageCode), TextView.BufferType.Normal);
 			
 			//description
 			string plainDescription = item.feature_desc_secondlang(App.SecondLanguageCode);
@@ -78,18 +78,18 @@ namespace Calnonia.Droid.Adapters
 				// A missing or unreadable file makes DecodeFile return null, which
 				// CreateScaledBitmap rejects; the catch logs this and clears the row's icon.
 				bitmap = Bitmap.CreateScaledBitmap(bitmap, 100, 100, true);
-				event_icon.SetImageBitmap(bitmap);
+				icon.SetImageBitmap(bitmap);
 			}
 			catch(Exception ex)
 			{
 				App.Write("Cannot Load bitmap" + ex.Message);
-				event_icon.SetImageBitmap(null);
+				icon.SetImageBitmap(null);
 			};
 			// Disposes only the managed wrappers found by FindViewById; the row view itself is
 			// returned and stays in use.
 			description.Dispose();
-			event_icon.Dispose ();
-			data_type.Dispose ();
+			icon.Dispose ();
+			name.Dispose ();
 			return view;
 		}
 	}

@@ -47,12 +47,12 @@ namespace Calnonia.Droid.Adapters
 		{
 			PromoProperties item = promos[position];
 			LinearLayout view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ListItem, parent, false)) as LinearLayout;
-			TextView data_type = view.FindViewById<TextView>(Resource.Id.tvName);
+			TextView name = view.FindViewById<TextView>(Resource.Id.tvName);
 			ImageView icon = view.FindViewById<ImageView>(Resource.Id.ivIcon);
 			TextView description = view.FindViewById <TextView>(Resource.Id.tvDesc);
 			
 			//name
-			data_type.SetText(item.name, TextView.BufferType.Normal);
+			name.SetText(item.name, TextView.BufferType.Normal);
 			
 			//description
 			string plainDescription = item.commercial_feature_desc;
@@ -81,7 +81,7 @@ namespace Calnonia.Droid.Adapters
 			// Releases the managed wrappers only; the returned row stays alive in the list.
 			description.Dispose();
 			icon.Dispose ();
-			data_type.Dispose ();
+			name.Dispose ();
 			return view;
 		}
 	}

@@ -99,16 +99,16 @@ namespace Calnonia.Droid.Adapters
                 heading.SetText(description, TextView.BufferType.Normal);
             }catch{}
 
-            Bitmap weatherbmImg;
-            weatherbmImg = BitmapFactory.DecodeFile(item.ImagePath(false, false));
+            Bitmap routeBitmap;
+            routeBitmap = BitmapFactory.DecodeFile(item.ImagePath(false, false));
             // The route image is scaled to 250x250; one that cannot be decoded leaves the row
             // without an image.
-            if (weatherbmImg != null)
+            if (routeBitmap != null)
             {
-                weatherbmImg = Bitmap.CreateScaledBitmap(weatherbmImg, 250, 250, true);
+                routeBitmap = Bitmap.CreateScaledBitmap(routeBitmap, 250, 250, true);
             }
 
-            routeImage.SetImageBitmap(weatherbmImg);
+            routeImage.SetImageBitmap(routeBitmap);
 
             image2.SetImageResource(Resource.Drawable.routelist_file);
 

@@ -131,9 +131,9 @@ namespace Calnonia.Droid.Services
 
                 try
                 {
-                    _newWaypointId = Convert.ToInt32(((Calnonia.BL.WPFeature)((Calnonia.BL.Managers.LocationNearbyAudioEventArgs)e).ItemInfo).id);
+                    _newWaypointId = ((Calnonia.BL.WPFeature)info.ItemInfo).id;
                     App.Write(_newWaypointId.ToString());
-                    double dist = ((Calnonia.BL.Managers.LocationNearbyAudioEventArgs)e).distance;
+                    double dist = info.distance;
                     string audioFile = string.Empty;
 
                     App.Write("nearest wp is " + _newWaypointId.ToString() + " distance " + dist.ToString());

@@ -162,9 +162,7 @@ namespace Calnonia.Droid.UI.Screens
 					WPFeature currentWaypoint = App.SelectedRoute.Waypoints.features.Where(
 						delegate(WPFeature feature)
 							{
-								// Convert.ToInt32 runs for every waypoint; id is already an int
-								// here.
-								return feature.id == Convert.ToInt32(id);
+								return feature.id == id;
 							}
 						).FirstOrDefault();
 					
@@ -261,7 +259,6 @@ namespace Calnonia.Droid.UI.Screens
 		/// </summary>
 		string moveAudioFile(string path)
 		{
-			var context = this;
 			//copy audio file to Data Folder, and play from there
 			string newPath = string.Empty;
 			try
@@ -270,7 +267,7 @@ namespace Calnonia.Droid.UI.Screens
 				{
 					var file_from = System.IO.File.OpenRead(path);
 					// One fixed name, so each call overwrites the previous copy.
-					var file_to = context.OpenFileOutput("audio.mp3", FileCreationMode.Private);
+					var file_to = OpenFileOutput("audio.mp3", FileCreationMode.Private);
 					byte[] bytes = new byte[1024];
 					int length = bytes.Length;
 					int num;

@@ -156,7 +156,7 @@ namespace Calnonia.Droid.UI.Screens
 
 			public string trailList { get; set; }
 
-			public static string jsonOut() {LanguageStrings languageString = new LanguageStrings(); return JsonConvert.SerializeObject(languageString);}
+			public static string jsonOut() {return JsonConvert.SerializeObject(new LanguageStrings());}
 		}
 
 	}

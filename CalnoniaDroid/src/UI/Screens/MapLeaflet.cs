@@ -127,7 +127,7 @@ namespace Calnonia.Droid.UI.Screens
 				// batch always becomes the candidate; on an empty batch major and minor keep their
 				// defaults and nothing fires.
 				double bestAccuracy = 10000;
-				EstimoteSdk.Utils.Proximity ncy = EstimoteSdk.Utils.Proximity.Unknown;
+				EstimoteSdk.Utils.Proximity proximity = EstimoteSdk.Utils.Proximity.Unknown;
 				SeldebexBeacon b = new SeldebexBeacon();
 				// For each of the beacons 
 				foreach (Beacon bc in beacons)
@@ -141,7 +141,7 @@ namespace Calnonia.Droid.UI.Screens
 						bestAccuracy = dist;
 						b.major = bc.Major;
 						b.minor = bc.Minor;
-						ncy = EstimoteSdk.Utils.ComputeProximity(bc);
+						proximity = EstimoteSdk.Utils.ComputeProximity(bc);
 					}
                 }
 				// A major or minor of zero skips the lookup, which also covers a batch where no
@@ -159,7 +159,7 @@ namespace Calnonia.Droid.UI.Screens
 								switch (b.distance_to_fire)
 								{
 					            case 1:
-					                if (ncy == EstimoteSdk.Utils.Proximity.Immediate)
+					                if (proximity == EstimoteSdk.Utils.Proximity.Immediate)
 					                {
 					                    // false leaves any open overlay in place, and NearbyBeacon
 					                    // then does nothing while one is active.
@@ -167,13 +167,13 @@ namespace Calnonia.Droid.UI.Screens
 					                }
 					                break;
 					            case 2:
-					                if (ncy == EstimoteSdk.Utils.Proximity.Near || ncy == EstimoteSdk.Utils.Proximity.Immediate)
+					                if (proximity == EstimoteSdk.Utils.Proximity.Near || proximity == EstimoteSdk.Utils.Proximity.Immediate)
 					                {
 					                    NearbyBeacon(b,false);
 					                }
 					                break;
 					            case 3:
-					                if (ncy == EstimoteSdk.Utils.Proximity.Far || ncy == EstimoteSdk.Utils.Proximity.Near || ncy == EstimoteSdk.Utils.Proximity.Immediate)
+					                if (proximity == EstimoteSdk.Utils.Proximity.Far || proximity == EstimoteSdk.Utils.Proximity.Near || proximity == EstimoteSdk.Utils.Proximity.Immediate)
 					                {
 					                    NearbyBeacon(b,false);
 					                }
@@ -520,7 +520,7 @@ namespace Calnonia.Droid.UI.Screens
 				if (App.SelectedRoute.Waypoints.HasFeatures)
 					{
 				// create dictionary record so afer x number of visits we start turn off the notofications
-				Calnonia.BL.WPFeature w = App.SelectedRoute.Waypoints.features.Where(wp => wp.id == Convert.ToInt32(rbeacon.relatedWaypointId)).FirstOrDefault();
+				Calnonia.BL.WPFeature w = App.SelectedRoute.Waypoints.features.Where(wp => wp.id == rbeacon.relatedWaypointId).FirstOrDefault();
 				if (w != null)
 				{
 				// Counts showings per waypoint in the app-wide table; after WaypointPopUpNumber
@@ -632,7 +632,7 @@ namespace Calnonia.Droid.UI.Screens
 			{
 			if (App.SelectedRoute.Waypoints.HasFeatures)
 			{
-					WPFeature w = App.SelectedRoute.Waypoints.features.ToList().Where(feature => feature.id == Convert.ToInt32(((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault(); // find the waypoint from the system
+					WPFeature w = App.SelectedRoute.Waypoints.features.ToList().Where(feature => feature.id == ((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id).FirstOrDefault(); // find the waypoint from the system
 					// here assumption is made on a flat waypoint file but needs to be verified
 					Chapter c = null;
 				if (w != null)
@@ -683,7 +683,7 @@ namespace Calnonia.Droid.UI.Screens
 			}
             break;
             case ItemTypes.Chapter:
-					Chapter ch = App.SelectedRoute.GetChapters().Where(c => c.id == Convert.ToInt32(((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
+					Chapter ch = App.SelectedRoute.GetChapters().Where(c => c.id == ((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id).FirstOrDefault();
 					if (!App.ChaptersShown.ContainsKey(ch.id))
 					{
 						App.ChaptersShown.Add(ch.id,1);

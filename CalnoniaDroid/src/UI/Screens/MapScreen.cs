@@ -463,7 +463,7 @@ namespace Calnonia.Droid.UI.Screens
                                     // The waypoint is looked up again in the route's own list by
                                     // its numeric id, to get the route's copy with its photos and
                                     // content.
-                                    WPFeature wp = App.SelectedRoute.Waypoints.features.Where(feature => feature.id == Convert.ToInt32(((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
+                                    WPFeature wp = App.SelectedRoute.Waypoints.features.Where(feature => feature.id == ((WPFeature)((LocationNearbyEventArgs)e).ItemInfo).id).FirstOrDefault();
                                     Chapter chapter = null;
 
                                     if (wp != null)
@@ -521,7 +521,7 @@ namespace Calnonia.Droid.UI.Screens
                             }
                             break;
                         case ItemTypes.Chapter:
-                            Chapter c = App.SelectedRoute.GetChapters().Where(chap => chap.id == Convert.ToInt32(((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id)).FirstOrDefault();
+                            Chapter c = App.SelectedRoute.GetChapters().Where(chap => chap.id == ((Chapter)((LocationNearbyEventArgs)e).ItemInfo).id).FirstOrDefault();
 
                             // Counts how often each chapter has been reached since the screen was
                             // created or resumed.

@@ -53,7 +53,7 @@ namespace Calnonia.Droid.UI.Screens
 				jsCallback = new JStoCS(this);
 
 				SetContentView (Resource.Layout.MapTrailList);
-				SetupDrawers(bundle, 1);
+				SetupDrawers(bundle, (int)DrawerGroup.Map);
 				_map = FindViewById<WebView> (Resource.Id.mapmapcontainer);
 				_webClient = new CalnoniaWebClient (); 
 				MapLoaded = false; 
@@ -228,15 +228,15 @@ namespace Calnonia.Droid.UI.Screens
 					if (!CalnoniaOverlay.IsActive) { 
 						// No overlay is shown when one is already active or when the route id is
 						// unknown.
-						var route = RouteManager.GetRoute(e.Id.ToString());
+						var route = RouteManager.GetRoute(e.Id);
 						if (route != null) 
 						{
 							// The second distance divides by 1.6 to convert kilometres to miles,
 							// e.g. a length of 8000 gives 8 and 5.
-							string l = string.Format("{0}\n{1}km \\ {2}m \\ {3} minutes\nRating:{4}\nDownload: {5}MB", BaseScreen.GetTranslation("category_" + route.category),
+							string routeDetails = string.Format("{0}\n{1}km \\ {2}m \\ {3} minutes\nRating:{4}\nDownload: {5}MB", BaseScreen.GetTranslation("category_" + route.category),
 								(route.length / 1000.0).ToString("#.##"), (route.length / 1000.0 / 1.6).ToString("#.##"), route.duration * 60f, BaseScreen.GetTranslation("difficulty_" + route.difficulty.ToString()),
 								(route.filesize / 1024f / 1024f).ToString("0.##"));
-							flyoutTitle = "<strong>" + route.name + "</strong><br/><br/>" + l;
+							flyoutTitle = "<strong>" + route.name + "</strong><br/><br/>" + routeDetails;
 							// The ?width=100 suffix is added to the cover image URL to request a
 							// small thumbnail for the overlay.
 							ShowOverlay(ItemTypes.Route, route.cover_image + "?width=100", flyoutTitle, e.Id);

@@ -72,10 +72,10 @@ namespace Calnonia.Droid.UI.Screens
 		protected override void OnResume()
 		{
             base.OnResume();
-            var settings1 = SettingsManager.GetSettings();
+            var settings = SettingsManager.GetSettings();
             // The service runs only while the audio setting is 1 and direction audio is enabled.
             // Otherwise it is stopped, so it does not keep announcing after the setting changes.
-            if (settings1.AudioNotification == 1 && Constants.enableDirectionAudio)
+            if (settings.AudioNotification == 1 && Constants.enableDirectionAudio)
             {
                 this.StartService(new Intent(this, typeof(BackgroundLocationService)));
             }
@@ -220,7 +220,7 @@ namespace Calnonia.Droid.UI.Screens
 						this.StartActivity (intent);
 					}
 					// The social type is sent as the hash code of the enum value.
-					System.Threading.ThreadPool.QueueUserWorkItem (o => this.sendSocialAnalytics (App.SelectedRoute.id.ToString(), Constants.AnalyticsSocial.fb.GetHashCode()));
+					System.Threading.ThreadPool.QueueUserWorkItem (o => this.sendSocialAnalytics (App.SelectedRoute.id, Constants.AnalyticsSocial.fb.GetHashCode()));
 				}
 				catch{}
 			}
@@ -240,7 +240,7 @@ namespace Calnonia.Droid.UI.Screens
 						this.StartActivity (intent);
 
 					}
-					System.Threading.ThreadPool.QueueUserWorkItem (o => this.sendSocialAnalytics (App.SelectedRoute.id.ToString(), Constants.AnalyticsSocial.tw.GetHashCode()));
+					System.Threading.ThreadPool.QueueUserWorkItem (o => this.sendSocialAnalytics (App.SelectedRoute.id, Constants.AnalyticsSocial.tw.GetHashCode()));
 				}
 				catch
 				{

@@ -72,7 +72,7 @@ namespace Calnonia.Droid.UI.Screens
 
             #region Create Array Adaptors
             //create the spinner adapters
-            ArrayAdapter unitsaAdapter = ArrayAdapter.CreateFromResource(
+            ArrayAdapter unitsAdapter = ArrayAdapter.CreateFromResource(
                 this, Resource.Array.unitsarray, Android.Resource.Layout.SimpleSpinnerItem);
 
             ArrayAdapter activityAdapter = ArrayAdapter.CreateFromResource(
@@ -102,8 +102,8 @@ namespace Calnonia.Droid.UI.Screens
 
             #region Apply Styles
             //apply adapters
-            unitsaAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
-            unitsSpinner.Adapter = unitsaAdapter;
+            unitsAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
+            unitsSpinner.Adapter = unitsAdapter;
 
             activityAdapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
             activitySpinner.Adapter = activityAdapter;

@@ -84,8 +84,6 @@ namespace Calnonia.Droid.UI.Screens
 		/// </summary>
 		private void jsEventReceived(object sender, JSEventReceivedArgs e)
 		{
-			string flyoutTitle = string.Empty;		
-
 			switch (e.EventName) {
 				case "termsAgreed":
 					RunOnUiThread(delegate() {
@@ -93,22 +91,22 @@ namespace Calnonia.Droid.UI.Screens
 						// shown again on a later launch.
 						sets.TermsAgreed = true;
 						sets.Save();
-						var homePageIntentz = new Intent();
+						var homePageIntent = new Intent();
 						// Goes to HomepageActivity when Utility.HomePageExists() is true, and to
 						// HomeScreen otherwise.
 						if (Calnonia.Core.Utility.HomePageExists())
 						{
-							homePageIntentz.SetClass (this, typeof(HomepageActivity));
+							homePageIntent.SetClass (this, typeof(HomepageActivity));
 						}
 						else
 						{
-							homePageIntentz.SetClass(this, typeof(HomeScreen));
+							homePageIntent.SetClass(this, typeof(HomeScreen));
 						}
 						// ClearTop with NewTask starts the home screen as a fresh task root above
 						// this screen.
-						homePageIntentz.AddFlags(ActivityFlags.ClearTop);
-						homePageIntentz.AddFlags(ActivityFlags.NewTask);
-						this.StartActivity(homePageIntentz);
+						homePageIntent.AddFlags(ActivityFlags.ClearTop);
+						homePageIntent.AddFlags(ActivityFlags.NewTask);
+						this.StartActivity(homePageIntent);
 						this.OverridePendingTransition(0, Calnonia.Droid.Resource.Animation.no_animation);
 					});
 			break;
@@ -159,8 +157,7 @@ namespace Calnonia.Droid.UI.Screens
 
 			public static string jsonOut()
 			{
-				LanguageStrings d = new LanguageStrings ();
-				return Newtonsoft.Json.JsonConvert.SerializeObject(d);
+				return Newtonsoft.Json.JsonConvert.SerializeObject(new LanguageStrings ());
 			}
 		}
 
